@@ -1,0 +1,15 @@
+using System.Timers;
+using System.Resources;
+using System.Windows.Forms;
+
+using RalvaTo;
+
+namespace EZConfig
+{
+	/// <summary>
+	/// Summary description for Populate.
+	/// </summary>
+	public class Populate
+	{
+	}
+}
