@@ -4,6 +4,7 @@ using System.Data;
 using System.Windows.Forms;
 using System.Globalization;
 using EZTech;
+using ZenteVio;
 
 namespace EZPriceSign
 {
