@@ -1,4 +1,4 @@
-using RalvaTo;
+using EZTech;
 
 namespace EZConfig
 {

@@ -3,9 +3,8 @@ namespace EZConfig
 	/// <summary>
 	/// Summary description for Logon.
 	/// </summary>
-	public class Logon: System.Windows.Forms.Form
+	public partial class Logon: System.Windows.Forms.Form
 	{
-		private RalvaTo.EZClient EZClient;
 		private int _devID;
 		private int _selectedRowIndex;
 		/// <summary>

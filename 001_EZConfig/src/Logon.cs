@@ -7,7 +7,7 @@ using EZTech;
 
 namespace EZConfig
 {
-	public class Logon : Form
+	public partial class Logon : Form
 	{
 		#region Variables
 		private IContainer components;

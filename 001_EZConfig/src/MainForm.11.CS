@@ -4,129 +4,12 @@ using System.Windows.Forms;
 using EZConfig;
 using System.IO;
 using System.Net;
+using ZenteVio;
 
 namespace EZConfig
 {
 	public partial	class MainForm : System.Windows.Forms.Form
 	{
-		const string PlusCFGName = "C:\\EZServerCE\\EZServerCE.cfg";
-		const string VisionCFGName = "C:\\Vision\\Vision.cfg";
-		const string EZClientININame = "C:\\EZForecourt\\EZClient.ini";
-		const string EZPrintININame = "C:\\EZForecourt\\EZPrint.ini";
-        const string EZMonitorININame = "C:\\EZForecourt\\EZMonitor\\EZMonitor.ini";
-        const string EZPassoININame = "C:\\EZForecourt\\Passo\\EZPasso.ini";
-
-		private EZTech.EZClient EZClient ;
-
-		private System.Windows.Forms.ToolBarButton GradesButton ;
-		private System.Windows.Forms.ToolBarButton PumpsButton ;
-		private System.Windows.Forms.ToolBarButton TanksButton ;
-		private System.Windows.Forms.ToolBarButton PortsButton ;
-		private System.Windows.Forms.ToolBarButton AttendantsButton ;
-		private System.Windows.Forms.ToolBarButton CardClientsButton ;
-		private System.Windows.Forms.ToolBarButton ZigBeeButton ;
-		
-		private System.Windows.Forms.ToolBarButton ExpandButton ;
-		private System.Windows.Forms.ToolBarButton NewButton ;
-		private System.Windows.Forms.ToolBarButton SaveButton ;
-		private System.Windows.Forms.ToolBarButton DeleteButton ;
-		private System.Windows.Forms.ToolBarButton ExitButton ;
-		private System.Windows.Forms.ToolBarButton SetupButton;
-		private System.Windows.Forms.ToolBarButton DefaultButton ;
-
-		private bool _loggedOn = false ;
-		private DataTable _pumpsTable ;
-		private DataTable _tanksTable ;
-        private DataTable _gradesTable;
-        private DataTable _portsTable;
-		private DataTable _ZigBeeTable ;
-		private DataTable _attendantsTable ;
-		public DataTable _cardClientsTable ;
-		private DataTable _sensorsTable ;
-		private DataTable _productsTable ;
-		private DataTable _setupTable;
-        private EZConfig.DataGridComboBoxColumn _iniValuesLB;
-
-		private int _currentSetupNum;
-		private ELogonType _logonType;
-		private int    _iniItemsCount;
-	
-		private bool PortsReadOnly;
-		private bool GradesReadOnly ;
-		private bool TanksReadOnly ;
-		private bool PumpsReadOnly ;
-		private bool HosesReadOnly ;
-		private bool PricesReadOnly ;
-		private bool AttendantsReadOnly ;
-		private bool ClientsReadOnly ;
-		private bool ZigBeeReadOnly ;
-		private bool SensorsReadOnly ;
-		private bool ProductsReadOnly ;
-		private bool HasProducts;
-		private bool IsAdmin;
-
-		private EZConfig.DataGridComboBoxColumn _cardClientParentLB ;
-		private System.Windows.Forms.DataGridTextBoxColumn _cardClientEZOdo ;
-		private System.Windows.Forms.DataGridTextBoxColumn _cardClientOdometer ;
-		private System.Windows.Forms.DataGridTextBoxColumn _cardClientFactor ;
-
-		private EZConfig.DataGridComboBoxColumn _tanksSlotLB ;
-		private DataGridComboBoxColumn _tanksTypeLB ;
-		private DataGridComboBoxColumn _virtualTanksLB ;
-		private DataGridComboBoxColumn _tanksProbeTypeLB ;
-		private System.Windows.Forms.DataGridTextBoxColumn _tanksProbeNoCol ;
-		private System.Windows.Forms.DataGridTextBoxColumn _tanksProbeSerialNoCol ;
-
-		private EZConfig.DataGridComboBoxColumn _sensorsSlotLB ;
-		private EZConfig.DataGridComboBoxColumn _sensorsSensorTypeLB ;
-		private System.Windows.Forms.DataGridTextBoxColumn _sensorsNoCol ;
-		private System.Windows.Forms.DataGridTextBoxColumn _sensorsAddressCol ;
-		private System.Windows.Forms.DataGridTextBoxColumn _sensorsSerialNoCol ;
-
-		private System.Windows.Forms.ToolBarButton SensorsButton ;
-		private System.Windows.Forms.ToolBarButton ProductsButton ;
-
-		private System.Windows.Forms.TabControl MainTab ;
-		private System.Windows.Forms.TabPage tabConfiguration ;
-		private System.Windows.Forms.DataGrid Grid ;
-		private System.Windows.Forms.TabPage tabLicense  ;
-		private System.Windows.Forms.TabPage tabIPAddress ;
-		private System.Windows.Forms.RadioButton IPLocalRB;
-		private System.Windows.Forms.MaskedTextBox EZClientIPAddressTB ;
-		private System.Windows.Forms.RadioButton IPFixedRB;
-		private System.Windows.Forms.RadioButton IPByNameRB;
-		private System.Windows.Forms.Button VisionDefBN ;
-		private System.Windows.Forms.Button EZForecourtPlusDefBN ;
-		private System.Windows.Forms.Button EZClientConnectBN ;
-		private System.Windows.Forms.Button EZClientSaveBN;
-		private System.Windows.Forms.MaskedTextBox EZServerDNSTB ;
-		private System.Windows.Forms.MaskedTextBox EZServerGatewayTB ;
-		private System.Windows.Forms.MaskedTextBox EZServerIPAddress ;
-		private System.Windows.Forms.CheckBox EZServerDHCPCB;
-		private System.Windows.Forms.MaskedTextBox EZServerSubnetMaskTB ;
-		private System.Windows.Forms.MaskedTextBox EZClientDeviceNameTB;
-		private System.Windows.Forms.MaskedTextBox EZServerDeviceNameTB ;
-
-		private int _parentID;
-		private bool HasPorts = true;
-		private bool HasGrades = false;
-		private bool HasTanks = false;
-		private bool HasPumps = false;
-		private bool HasAttendants = false;
-		private bool HasClients = false;
-		private bool HasZigBee = false ;
-		private bool HasSensors = false;
-
-		private string ServerName;
-
-
-		private int _currentCardClientID = -1 ;
-		private int _currentTankRow = -1 ;
-		private int _currentSensorRow = -1 ;
-		public string _EZConfigStr ;
-		public string _EZRemoteStr ;
-
-
 		private void SetButtonsEnabled ()
 		{
 			PortsButton.Enabled = HasPorts;
@@ -563,7 +446,7 @@ namespace EZConfig
 			int Type ;
 			Type = System.Convert.ToInt32(Grid[_currentSensorRow, (int) ESensorCol.TYPE]);
 
-			if (Type < (int)EZConfig.ESensorType.LOCAL_TILT)
+			if (Type < (int)ESensorType.LOCAL_TILT)
 			{
 				_sensorsAddressCol.ReadOnly = true;
 				_sensorsNoCol.ReadOnly = true;
@@ -571,7 +454,7 @@ namespace EZConfig
 				_sensorsSensorTypeLB.ReadOnly = true;
 				_sensorsSerialNoCol.ReadOnly = true;
 			}
-			else if (Type <= (int)EZConfig.ESensorType.LOCAL_MANISON)
+			else if (Type <= (int)ESensorType.LOCAL_MANISON)
 			{
 				_sensorsAddressCol.ReadOnly = true;
 				_sensorsNoCol.ReadOnly = true;

@@ -141,7 +141,21 @@ namespace EZConfig
             /// INVALID_ZBDEVICE. Any new device type must go before this entry, or this entry must
             /// be renumbered, or that relation stops holding.
             /// </summary>
-            INVALID_ZBDEVICE = 27
+            INVALID_ZBDEVICE = 27,
+            /// <summary>
+            /// Other names the code uses: DEVICE_OTHER for OTHER_ZBDEVICE, and first and last slot
+            /// of each slotted family by what sits on a pump's slot. Which name goes with which
+            /// family is not known; the code tests all four families alike.
+            /// </summary>
+            DEVICE_OTHER = OTHER_ZBDEVICE,
+            Indoor_Pump_1 = EZREMOTE_SLOT1_ZBDEVICE,
+            Indoor_Pump_4 = EZREMOTE_SLOT4_ZBDEVICE,
+            LEDSign_Pump_1 = EZPS_SLOT1_ZBDEVICE,
+            LEDSign_Pump_4 = EZPS_SLOT4_ZBDEVICE,
+            Pump_Status_1 = EZIBR_SLOT1_ZBDEVICE,
+            Pump_Status_4 = EZIBR_SLOT4_ZBDEVICE,
+            POS_Pump_1 = EZEMB_SLOT1_ZBDEVICE,
+            POS_Pump_4 = EZEMB_SLOT4_ZBDEVICE
         }
         /// <summary>
         /// Holds both the period and the comma. Text split or searched with this array treats

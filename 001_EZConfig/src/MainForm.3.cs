@@ -1,10 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Data;
-using LibEZConfigSQL;
-using LibEZConfigTypes;
-using EZConfig_IO;
-using EZTech.Windows.Forms;
 
 namespace EZConfig
 {

@@ -8,9 +8,6 @@ namespace EZConfig
 {
 	public partial class MainForm : System.Windows.Forms.Form
 	{
-		public bool _EZOdoLicensed = false;
-		public bool _EZSensorLicensed = false;
-
 		private bool ReloadAll(string ServerName)
 		{
 			const int EZSHMLIB_NOTAUTHORIZED = 9;
@@ -37,14 +34,14 @@ namespace EZConfig
 			// other non-zero result only reports the failure.
 			if (iRtn == EZSHMLIB_NOTAUTHORIZED)
 			{
-				MessageBox.Show(this, this.GetString(StrID.AlreadyLoggedOn_ERR), _EZConfigStr, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				MessageBox.Show(this, GetString(StrID.AlreadyLoggedOn_ERR), _EZConfigStr, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				Application.Exit();
 				_loggedOn = false;
 				return false;
 			}
 			else if (iRtn != 0)
 			{
-				MessageBox.Show(this, this.GetString(StrID.FailedToConnect_ERR), _EZConfigStr, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				MessageBox.Show(this, GetString(StrID.FailedToConnect_ERR), _EZConfigStr, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				_loggedOn = false;
 				return false;
 			}
@@ -57,7 +54,7 @@ namespace EZConfig
 				if ((sLicType & SINK_CARD_READ_EVENT) != 0)
 				{
 					_EZConfigStr = "BRASARENConfig";
-					_LorveVoStr = "BRASAREN IP/W";
+					_EZForecourtStr = "BRASAREN IP/W";
 					_EZRemoteStr = "UR IP-W";
 					_EZiDStr = "IP-W";
 
@@ -370,7 +367,7 @@ namespace EZConfig
 			if (HasProducts && !LoadProducts())
 				return false;
 
-			LoadLorveVoIPConfig();
+			LoadEZForecourtIPConfig();
 			LoadKeyDescription(1);
 
 			return true;

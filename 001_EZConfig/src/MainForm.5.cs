@@ -7,7 +7,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using EZConfig;
-using RalvaTo;
+using EZTech;
 
 #endregion Using Directives
 

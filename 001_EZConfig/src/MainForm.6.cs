@@ -5,7 +5,6 @@ using System.Timers;
 using System.Resources;
 using System.Windows.Forms;
 using System.ComponentModel;
-using RalvaTo;
 
 
 namespace EZConfig

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using EZTech;
+using ZenteVio;
 
 namespace EZConfig {
     public partial class MainForm : Form {
@@ -101,6 +102,14 @@ namespace EZConfig {
             }
             // Returned only when the ID is outside the chosen table's bounds.
             return "** bad str";
+        }
+
+        /// <summary>
+        /// True when the user running the program is an administrator (root under Mono).
+        /// </summary>
+        private bool IsUserAdministrator() {
+            return new System.Security.Principal.WindowsPrincipal(System.Security.Principal.WindowsIdentity.GetCurrent())
+                .IsInRole(System.Security.Principal.WindowsBuiltInRole.Administrator);
         }
 
         /// <summary>

@@ -2,8 +2,6 @@ using System.Timers;
 using System.Resources;
 using System.Windows.Forms;
 
-using RalvaTo;
-
 namespace EZConfig
 {
 	/// <summary>

@@ -6,7 +6,6 @@ using System.Resources;
 using System.Windows.Forms;
 
 using System.ComponentModel;
-using RalvaTo;
 
 namespace EZConfig
 {
@@ -16,7 +15,7 @@ namespace EZConfig
 	public partial class ProtocolForm : System.Windows.Forms.Form
 	{
 		#region Designer's things
-		private RalvaTo.EZClient EZClient;
+		private EZTech.EZClient EZClient;
 		#endregion
 
 		#region Vars for Ports

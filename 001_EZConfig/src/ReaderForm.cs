@@ -3,7 +3,6 @@ using System.Timers;
 using System.Resources;
 using System.Windows.Forms;
 using System.ComponentModel;
-using RalvaTo;
 
 
 namespace EZConfig
@@ -14,7 +13,7 @@ namespace EZConfig
 	public partial class ReaderForm : System.Windows.Forms.Form
 	{
 		#region Designer's things
-		private RalvaTo.EZClient EZClient;
+		private EZTech.EZClient EZClient;
 
 		#endregion
 

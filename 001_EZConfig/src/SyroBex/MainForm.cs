@@ -1,6 +1,5 @@
 #region Using
 
-using RalvaTo;
 using System;
 using System.Collections;					// ArrayList
 using System.Data;
@@ -9,10 +8,11 @@ using System.IO.Ports;
 using System.Linq;
 using System.Net;
 using System.Windows.Forms;
+using ZenteVio;
 
 #endregion Using
 
-namespace SyroBex
+namespace EZConfig
 {
     public partial class MainForm : Form
     {
@@ -193,7 +193,7 @@ namespace SyroBex
             // Saving the client setting is allowed only while logged on.
             EZClientSaveBN.Enabled = this._loggedOn;
             // While logged on, the connect button is relabelled to reconnect.
-            EZClientConnectBN.Text = this._loggedOn ? this.GetString(StrID.ReConnect_STR) : this.GetString(StrID.Connect_STR);
+            EZClientConnectBN.Text = this._loggedOn ? GetString(StrID.ReConnect_STR) : GetString(StrID.Connect_STR);
         }
 
         /// <summary>
@@ -411,7 +411,7 @@ namespace SyroBex
                 if (Confirm)
                 {
                     if (MessageBox.Show(this, GetString(StrID.DeletePrice_STR) +
-                        MinLevel.ToString() + " ?", _SyroBexStr, MessageBoxButtons.YesNo,
+                        MinLevel.ToString() + " ?", _EZConfigStr, MessageBoxButtons.YesNo,
                         MessageBoxIcon.Question) != DialogResult.Yes)
                     {
                         break;
@@ -780,7 +780,7 @@ namespace SyroBex
                 if ((int)rw["TankGradeID"] == id)
                 {
                     MessageBox.Show(this, GetString(StrID.DeleteTank_ERR),
-                        _SyroBexStr, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        _EZConfigStr, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
             }
@@ -790,7 +790,7 @@ namespace SyroBex
                 if ((int)rw["ID"] == id)
                 {
                     if (MessageBox.Show(this, GetString(StrID.DeleteConfirm_STR) +
-                        rw["Name"].ToString() + "\" ?", _SyroBexStr, MessageBoxButtons.YesNo,
+                        rw["Name"].ToString() + "\" ?", _EZConfigStr, MessageBoxButtons.YesNo,
                         MessageBoxIcon.Question) != DialogResult.Yes)
                     {
                         break;
