@@ -192,16 +192,16 @@ namespace EZTech
 			return Put("Grade", ID, "Number", Number, "Name", Name, "ShortName", ShortName, "Code", Code, "Type", Type);
 		}
 
-		public int GetGradePropertiesEx(int ID, ref int NAXMLGradeID, ref string Name, ref string ProductCode,
-			ref string CurrencySymbol, ref short CurrencyDecimals)
+		public int GetGradePropertiesEx(int ID, ref int Number, ref string Name, ref string ShortName, ref string Code,
+			ref short Type)
 		{
 			Dictionary<string, object> rec;
 			int res = Find("Grade", ID, out rec);
-			NAXMLGradeID = V<int>(rec, "Number");
+			Number = V<int>(rec, "Number");
 			Name = V<string>(rec, "Name");
-			ProductCode = V<string>(rec, "Code");
-			CurrencySymbol = "";
-			CurrencyDecimals = 2;
+			ShortName = V<string>(rec, "ShortName");
+			Code = V<string>(rec, "Code");
+			Type = V<short>(rec, "Type");
 			return res;
 		}
 
@@ -253,7 +253,8 @@ namespace EZTech
 		{
 			Dictionary<string, object> rec;
 			int res = Find("Hose", ID, out rec);
-			return res != OK_RESULT ? res : Put("Hose", ID, "Price1", Price1, "Price2", Price2, "Price3", Price3, "Price4", Price4);
+			return res != OK_RESULT ? res : Put("Hose", ID, "DurationType", DurationType, "PriceType", PriceType,
+				"Price1", Price1, "Price2", Price2, "Price3", Price3, "Price4", Price4);
 		}
 
 		/// <summary>The hose's grade is the grade of its tank; Price1/2 are the grade's, ProductPrice/2 the hose's own.</summary>
