@@ -395,9 +395,9 @@ namespace ZenteVio
                         // Hose and authorisation flag byte: bit 0 means no hose, bits 1, 2 and 7
                         // mean hoses 1, 2 and 3, bit 3 means authorised or delivering, bit 4 means
                         // flowing or temp-stopped, and bit 6 is always set.
-                        AppendByte((byte)(((p.CurHose != 0) ? 0 : 1) |
-                                    ((p.CurHose == 1) ? 2 : 0) |
-                                    ((p.CurHose == 2) ? 4 : 0) |
+                        AppendByte((byte)(((p.CurHose >= 0) ? 0 : 1) |
+                                    ((p.CurHose == 0) ? 2 : 0) |
+                                    ((p.CurHose == 1) ? 4 : 0) |
                                     (((p.State == PumpForm.TPumpState.AUTHED ||
                                         p.State == PumpForm.TPumpState.DELIVERY_STARTING ||
                                         p.State == PumpForm.TPumpState.DELIVERING ||
@@ -406,12 +406,12 @@ namespace ZenteVio
                                         p.State == PumpForm.TPumpState.DELIVERING ||
                                         p.State == PumpForm.TPumpState.DELIVERY_FINISHING) ? 16 : 0)) |
                                     ((64)) |
-                                    ((p.CurHose == 3) ? 128 : 0)));
-                        AppendByte((byte)(((p.CurHose != 0) ? 0 : 1) |
-                                    ((p.CurHose == 1) ? 2 : 0) |
-                                    ((p.CurHose == 2) ? 4 : 0) |
+                                    ((p.CurHose == 2) ? 128 : 0)));
+                        AppendByte((byte)(((p.CurHose >= 0) ? 0 : 1) |
+                                    ((p.CurHose == 0) ? 2 : 0) |
+                                    ((p.CurHose == 1) ? 4 : 0) |
                                     ((64)) |
-                                    ((p.CurHose == 3) ? 128 : 0)));
+                                    ((p.CurHose == 2) ? 128 : 0)));
                         // Bit 5 reports price level 2, and bit 6 is always set.
                         AppendByte((byte)(((p.CurLevel == 2) ? 32 : 0) | (64)));
                         break;

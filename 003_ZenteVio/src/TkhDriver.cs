@@ -217,7 +217,7 @@ namespace ZenteVio
 									break;
 							}
 						}
-						// Pump number is passed 1-based and FinishTx adds one more before Tx.
+						// Pump number is passed 1-based.
 						FinishTx(PumpIndex + 1);
 						_rxLength = 0;
 					}
@@ -400,7 +400,7 @@ namespace ZenteVio
 			byte[] bb = new byte[_txLength];
 			for (int i=0; i<_txLength; i++)
 				bb[i] = _txBuff[i];
-			Tx(bb, Index + 1);
+			Tx(bb, Index);
 		}
 	}
 }
