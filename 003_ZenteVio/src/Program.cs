@@ -14,10 +14,6 @@ namespace ZenteVio
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
 			Application.Run(new MainForm());
-			// CHose saves its totals and prices in its finaliser, so the closed forms are
-			// collected here, while the ini file can still be written.
-			GC.Collect();
-			GC.WaitForPendingFinalizers();
 		}
 	}
 }
