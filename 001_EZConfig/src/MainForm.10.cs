@@ -390,8 +390,8 @@ namespace EZConfig
 				DataGridTableStyle sty = Grid.TableStyles[0];
 				DataGridColumnStyle col = sty.GridColumnStyles[0];
 
-				sty.BeginEdit(col, Grid.CurrentCell.RowNumber);
-				sty.EndEdit(col, Grid.CurrentCell.RowNumber, false);
+				Grid.BeginEdit(col, Grid.CurrentCell.RowNumber);
+				Grid.EndEdit(col, Grid.CurrentCell.RowNumber, false);
 
 				Grid.Refresh();
 			}
