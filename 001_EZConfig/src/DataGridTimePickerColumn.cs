@@ -73,11 +73,16 @@ namespace EZConfig
 
 		protected override void Paint(Graphics g, Rectangle bounds, CurrencyManager source, int rowNum, bool alignToRight)
 		{
+			Paint(g, bounds, source, rowNum, Brushes.White, Brushes.Black, alignToRight);
+		}
+
+		protected override void Paint(Graphics g, Rectangle bounds, CurrencyManager source, int rowNum, Brush backBrush, Brush foreBrush, bool alignToRight)
+		{
 			object value = GetColumnValueAtRow(source, rowNum);
-			g.FillRectangle(Brushes.White, bounds);
+			g.FillRectangle(backBrush, bounds);
 			// An unset (DBNull) date paints a blank cell.
 			if (value is DateTime)
-				g.DrawString(((DateTime)value).ToString(myPicker.CustomFormat), DataGridTableStyle.DataGrid.Font, Brushes.Black, bounds.X, bounds.Y + 2);
+				g.DrawString(((DateTime)value).ToString(myPicker.CustomFormat), DataGridTableStyle.DataGrid.Font, foreBrush, bounds.X, bounds.Y + 2);
 		}
 
 		protected override void SetDataGridInColumn(DataGrid value)
