@@ -9,6 +9,10 @@ using EZTech;
 using Xunit;
 using ZenteVio;
 
+// Every test points the stand-in at its own data file through one process-wide variable and
+// answers the dialogs it finds open, so no two tests may run at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace EZConfig.Tests
 {
   /// <summary>
