@@ -669,5 +669,16 @@ namespace EZConfig
 				}
 			}
 		}
+
+		/// <summary>
+		/// Called before the current row is deleted: under Mono the grid keeps a current row past
+		/// the end when the last row goes, and takes no more clicks; the row above is made current
+		/// first.
+		/// </summary>
+		void LeaveLastRow()
+		{
+			if (Grid.CurrentRowIndex > 0 && Grid.CurrentRowIndex == ((DataView)Grid.DataSource).Count - 1)
+				Grid.CurrentRowIndex--;
+		}
 	} // END class MainForm.
 } // END namespace EZConfig.

@@ -695,6 +695,7 @@ namespace EZConfig
 					// stay in step.
 					if (!GoodResult(EZClient.RemovePort(id)))
 						break;
+					LeaveLastRow();
 					dr.Delete();
 					// AcceptChanges drops the deleted row at once, so the loop breaks straight
 					// after and never touches the changed collection again.

@@ -255,6 +255,7 @@ namespace EZConfig
 					// has deleted the tank.
 					if (GoodResult(EZClient.DeleteTank(ID)))
 					{
+						LeaveLastRow();
 						tank.Delete();
 						_tanksTable.AcceptChanges();
 						SetButtonsEnabled();
@@ -764,7 +765,9 @@ namespace EZConfig
 
 					if (GoodResult(EZClient.DeleteHose((int)hose["ID"])))
 					{
+						LeaveLastRow();
 						hose.Delete();
+						_hosesTable.AcceptChanges();
 						SetButtonsEnabled();
 						return true;
 					}

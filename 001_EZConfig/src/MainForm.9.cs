@@ -435,6 +435,7 @@ namespace EZConfig
 							_parentID = iPumpID;
 							while(DeleteHose(iPumpID, false)){};
 							if(GoodResult(EZClient.DeletePump(iPumpID))) {
+								LeaveLastRow();
 								dw.Delete();
 								// AcceptChanges removes the deleted row for good, instead of
 								// leaving it in the table marked Deleted.

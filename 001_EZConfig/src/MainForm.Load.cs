@@ -52,8 +52,9 @@ namespace EZConfig
 		}
 
 		/// <summary>
-		/// Also refills the price rows, levels 1 to _priceLevels of each grade, and sets
-		/// _maxPriceLevel to the highest level loaded.
+		/// Also refills the price rows, the levels 1 to 8 (as many as the prices page adds) that
+		/// have a price (DeleteGradePrice sets a level's price to 0), and sets _maxPriceLevel to
+		/// the highest level loaded.
 		/// </summary>
 		private bool LoadGrades()
 		{
@@ -68,10 +69,12 @@ namespace EZConfig
 			{
 				if (!GoodResult(EZClient.GetGradePropertiesEx(id, ref number, ref name, ref shortName, ref code, ref type)))
 					return null;
-				for (short level = 1; level <= _priceLevels; level++)
+				for (short level = 1; level <= 8; level++)
 				{
 					if (!GoodResult(EZClient.GetGradePrice(id, level, ref price)))
 						return null;
+					if (price <= 0)
+						continue;
 					_gradePricesTable.Rows.Add(id, level, price);
 					_maxPriceLevel = Math.Max(_maxPriceLevel, level);
 				}

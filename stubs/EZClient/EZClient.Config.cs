@@ -173,7 +173,18 @@ namespace EZTech
 
 		#region Ports
 
-		public int GetPortsCount(ref int Count) { return this.Count("Port", ref Count); }
+		/// <summary>
+		/// A controller comes with its own ports 1 to 12, USB1-USB4 for the pump interfaces and COM1-COM8,
+		/// not installed (protocol 1) until a protocol is set; they are there when its ports are first counted.
+		/// </summary>
+		public int GetPortsCount(ref int Count)
+		{
+			if (_loggedOn && !Data.ContainsKey("Port"))
+				for (int id = 1; id <= 12; id++)
+					Put("Port", id, "Number", id, "Name", id <= 4 ? "USB" + id : "COM" + (id - 4), "ProtocolID", 1,
+						"DeviceType", (short)0, "SerialNo", "");
+			return this.Count("Port", ref Count);
+		}
 		public int GetPortByOrdinal(int Ordinal, ref int ID) { return ByOrdinal("Port", Ordinal, ref ID); }
 		public int RemovePort(int ID) { return Delete("Port", ID); }
 

@@ -425,7 +425,9 @@ namespace EZConfig
 					if (!GoodResult(EZClient.SetGradePrice((int)rw["ID"], (short)rw["Level"], (double)0)))
 						break;
 				}
+				LeaveLastRow();
 				rw.Delete();
+				_gradePricesTable.AcceptChanges();
 				SetButtonsEnabled();
 				return true;
 			}
@@ -807,6 +809,7 @@ namespace EZConfig
                     if (!GoodResult(EZClient.DeleteGrade(id)))
                         break;
 
+                    LeaveLastRow();
                     rw.Delete();
                     // AcceptChanges commits the delete, so the row is removed from the table
                     // instead of staying as a deleted row.
