@@ -396,6 +396,12 @@ namespace EZConfig
 				Grid.Refresh();
 			}
 
+			// Under Mono the grid keeps the rows selected on one page selected on the next, past its rows.
+			if (Grid.DataSource != null)
+				for (int row = 0; row < ((DataView)Grid.DataSource).Count; row++)
+					if (Grid.IsSelected(row))
+						Grid.UnSelect(row);
+
 			// Grids...
 			if (e.Button == PortsButton)
 			{
