@@ -677,6 +677,22 @@ namespace EZConfig
 		}
 
 		/// <summary>
+		/// Adds a row the user made to the table the grid may show. Under Mono the grid takes no
+		/// more clicks after the first row goes into an empty view, so it lets go of the view while
+		/// that row is added.
+		/// </summary>
+		void AddRow(DataTable Table, DataRow Row)
+		{
+			DataView view = (DataView)Grid.DataSource;
+			bool empty = view.Count == 0;
+			if (empty)
+				Grid.DataSource = null;
+			Table.Rows.Add(Row);
+			if (empty)
+				Grid.DataSource = view;
+		}
+
+		/// <summary>
 		/// Called before the current row is deleted: under Mono the grid keeps a current row past
 		/// the end when the last row goes, and takes no more clicks; the row above is made current
 		/// first.

@@ -645,7 +645,7 @@ namespace EZConfig
 
 				if (SavePort(dr))
 				{
-					_portsTable.Rows.Add(dr);
+					AddRow(_portsTable, dr);
 					SetCurrentRow(ID);
 					SetButtonsEnabled();
 				}

@@ -212,7 +212,7 @@ namespace EZConfig
 			// failed save leaves the grid unchanged.
 			if (SaveTank(row))
 			{
-				_tanksTable.Rows.Add(row);
+				AddRow(_tanksTable, row);
 				SetCurrentRow(ID);
 				SetButtonsEnabled();
 			}
@@ -729,7 +729,7 @@ namespace EZConfig
 
 			if (SaveHose(row))
 			{
-				_hosesTable.Rows.Add(row);
+				AddRow(_hosesTable, row);
 				SetCurrentRow((int)row["ID"]);
 				SetButtonsEnabled();
 			}

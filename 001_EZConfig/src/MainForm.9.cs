@@ -397,7 +397,7 @@ namespace EZConfig
 				// The pump is stored on the controller first; the row and hose are added only if
 				// that succeeds.
 				if(SavePump(dw)) {
-					_pumpsTable.Rows.Add(dw);
+					AddRow(_pumpsTable, dw);
 					SetHoseDefaults(iID);
 					AddHose(iID);
 					SetCurrentRow(iID);

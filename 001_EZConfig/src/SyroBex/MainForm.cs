@@ -450,7 +450,7 @@ namespace EZConfig
 			// SetGradePriceDefaults. The row is added only if the controller accepted it.
 			if (SaveGradePrice(rw))
 			{
-				_gradePricesTable.Rows.Add(rw);
+				AddRow(_gradePricesTable, rw);
 				SetButtonsEnabled();
 				// _maxPriceLevel only ever grows here.
 				if ((short)rw["Level"] > _maxPriceLevel)
@@ -749,7 +749,7 @@ namespace EZConfig
             // RowChanged from saving it twice.
             if (SaveGrade((DataRow)rw))
             {
-                _gradesTable.Rows.Add(rw);
+                AddRow(_gradesTable, rw);
                 //
                 // Add a price for each price level
                 //
