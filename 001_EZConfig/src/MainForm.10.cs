@@ -663,8 +663,6 @@ namespace EZConfig
 
 		void SetCurrentRow(int RowID)
 		{
-			// Under Mono the grid lays out the first row added to an empty view only when its list is refreshed.
-			((CurrencyManager)Grid.BindingContext[Grid.DataSource]).Refresh();
 			for (int i = 0; i < ((DataView)Grid.DataSource).Count; i++)
 			{
 				if ((int)Grid[i, 0] == RowID)

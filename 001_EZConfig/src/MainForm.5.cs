@@ -254,7 +254,7 @@ namespace EZConfig {
 
       if (SaveZigBee(dr))
       {
-        _ZigBeeTable.Rows.Add( dr );
+        AddRow(_ZigBeeTable, dr);
         SetCurrentRow(ID);
         SetButtonsEnabled();
       }
@@ -640,7 +640,7 @@ namespace EZConfig {
 
         if (SaveAttendant( dr ))
         { 
-          _attendantsTable.Rows.Add( dr );
+          AddRow(_attendantsTable, dr);
           SetCurrentRow(ID);
           SetButtonsEnabled();
         }

@@ -255,7 +255,7 @@ namespace EZConfig
 			int id=(int)dr["ID"];
 			if (SaveSensor(dr))
 			{
-				_sensorsTable.Rows.Add(dr);
+				AddRow(_sensorsTable, dr);
 				SetCurrentRow(id);
 				SetButtonsEnabled();
 			}
@@ -580,7 +580,7 @@ namespace EZConfig
 			dr["Name"]="*Product "+number.ToString();
 			if (SaveProduct(dr))
 			{
-				_productsTable.Rows.Add(dr);
+				AddRow(_productsTable, dr);
 				SetCurrentRow(id);
 				SetButtonsEnabled();
 			}

@@ -265,7 +265,7 @@ namespace EZConfig
             dr["Name"] = "*Client " + newNumber;
             if (SaveCardClient(dr))
             {
-               _cardClientsTable.Rows.Add(dr);
+               AddRow(_cardClientsTable, dr);
                SetCurrentRow(newID);
                SetButtonsEnabled();
             }
