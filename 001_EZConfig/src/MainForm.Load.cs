@@ -22,6 +22,10 @@ namespace EZConfig
 			if (!GoodResult(Count(ref count)))
 				return false;
 
+			// Under Mono the grid takes no more clicks once a view it shows goes from empty to one
+			// row, so it lets go of its view while the tables are refilled.
+			object shown = Grid.DataSource;
+			Grid.DataSource = null;
 			_populatingTables = true;
 			Table.Clear();
 			for (int ordinal = 1; ordinal <= count; ordinal++)
@@ -31,12 +35,14 @@ namespace EZConfig
 				if (values == null)
 				{
 					_populatingTables = false;
+					Grid.DataSource = shown;
 					return false;
 				}
 				Table.Rows.Add(values);
 			}
 			Table.AcceptChanges();
 			_populatingTables = false;
+			Grid.DataSource = shown;
 			return true;
 		}
 

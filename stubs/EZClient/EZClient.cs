@@ -238,10 +238,17 @@ namespace EZTech
 			return ByOrdinal("Hose", Ordinal, ref HoseID);
 		}
 
+		/// <summary>The electronic totals are the hose's meters: a new hose starts from those given, later only SetHoseETotals sets them.</summary>
 		public int SetHosePropertiesEx3(int ID, int Number, int PumpID, int TankID, int PhysicalNumber,
 			double MtrTheoValue, double MtrTheoVolume, double MtrElecValue, double MtrElecVolume, short UVEAntenna,
 			double Price1, double Price2, double Price3, double Price4, short Enabled)
 		{
+			Dictionary<string, object> rec;
+			if (Find("Hose", ID, out rec) == OK_RESULT)
+			{
+				MtrElecValue = V<double>(rec, "MtrElecValue");
+				MtrElecVolume = V<double>(rec, "MtrElecVolume");
+			}
 			return Put("Hose", ID, "Number", Number, "PumpID", PumpID, "TankID", TankID, "PhysicalNumber", PhysicalNumber,
 				"MtrTheoValue", MtrTheoValue, "MtrTheoVolume", MtrTheoVolume, "MtrElecValue", MtrElecValue,
 				"MtrElecVolume", MtrElecVolume, "UVEAntenna", UVEAntenna, "Price1", Price1, "Price2", Price2,
