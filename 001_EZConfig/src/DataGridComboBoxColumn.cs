@@ -526,6 +526,9 @@ namespace EZConfig
 					return;
 				}
 
+				// A second Edit before Commit (the grid may edit a cell twice) drops the first
+				// subscription, so the selection below does not mark the cell as edited.
+				myComboBox.SelectedValueChanged -= new EventHandler(this.ComboBoxValueChanged);
 				long ColValue = System.Convert.ToInt32(this.GetColumnValueAtRow(source, rowNum).ToString());
 				// Falls back to the first item when the stored value matches none.
 				myComboBox.SelectedIndex = 0;
@@ -560,6 +563,7 @@ namespace EZConfig
 				{
 					return;
 				}
+				myTextBox.TextChanged -= new EventHandler(this.ComboBoxValueChanged);
 				if (indexval >= 0)
 				{
 					// The text box starts from the IniItem's Value, not from the cell's stored
