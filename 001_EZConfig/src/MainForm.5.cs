@@ -299,6 +299,7 @@ namespace EZConfig {
 
           if (GoodResult( EZClient.DeleteZigBee( ID ) ))
           {
+            LeaveLastRow();
             dr.Delete();
             // Committing right away removes the row from the table instead of leaving it marked
             // Deleted.
@@ -671,6 +672,7 @@ namespace EZConfig {
 
           if (GoodResult( EZClient.DeleteAttendant( ID ) ))
           {
+            LeaveLastRow();
             dr.Delete();
             // Committing removes the row immediately rather than leaving it marked Deleted.
             _attendantsTable.AcceptChanges();

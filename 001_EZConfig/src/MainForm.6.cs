@@ -276,6 +276,7 @@ namespace EZConfig
 					// is removed only if it succeeds.
 					if (MessageBox.Show(this, GetString(StrID.DeleteConfirm_STR) + dr["Name"].ToString() + "\" ?",_EZConfigStr, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes && GoodResult(EZClient.DeleteSensor(i)))
 					{
+						LeaveLastRow();
 						dr.Delete();
 						// AcceptChanges removes the deleted row from the table.
 						_sensorsTable.AcceptChanges();
@@ -598,6 +599,7 @@ namespace EZConfig
 				{
 					if (MessageBox.Show(this, GetString(StrID.DeleteConfirm_STR) + dr["Name"].ToString() + "\" ?",_EZConfigStr, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes && GoodResult(EZClient.DeleteProduct(i)))
 					{
+						LeaveLastRow();
 						dr.Delete();
 						_productsTable.AcceptChanges();
 						SetButtonsEnabled();

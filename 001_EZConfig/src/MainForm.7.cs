@@ -289,6 +289,7 @@ namespace EZConfig
                   {
                      // The row is removed locally only after the controller confirms the delete.
                      // AcceptChanges then drops the row marked as deleted from the table.
+                     LeaveLastRow();
                      dr.Delete();
                      _cardClientsTable.AcceptChanges();
                      SetButtonsEnabled();
