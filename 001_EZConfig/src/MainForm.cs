@@ -33,14 +33,15 @@ namespace EZConfig {
         public const int SINK_DB_ATT_LOGOFF_EVENT = 0x20000;
         private const short MAXVALUE = 255;
         /// <summary>
-        /// These paths include the drive letter, unlike the CINIFile paths below.
+        /// The .cfg paths include the drive letter; the client ini files lie in \EZForecourt\, as
+        /// the CINIFile paths below.
         /// </summary>
         private const string PlusCFGName = @"C:\EZServerCE\EZServerCE.cfg";
         private const string VisionCFGName = @"C:\Vision\Vision.cfg";
-        private const string EZClientININame = @"C:\EZForecourt\EZClient.ini";
-        private const string EZPrintININame = @"C:\EZForecourt\EZPrint.ini";
-        private const string EZMonitorININame = @"C:\EZForecourt\EZMonitor\EZMonitor.ini";
-        private const string EZPassoININame = @"C:\EZForecourt\Passo\EZPasso.ini";
+        private const string EZClientININame = @"\EZForecourt\EZClient.ini";
+        private const string EZPrintININame = @"\EZForecourt\EZPrint.ini";
+        private const string EZMonitorININame = @"\EZForecourt\EZMonitor\EZMonitor.ini";
+        private const string EZPassoININame = @"\EZForecourt\Passo\EZPasso.ini";
         private EZClient EZClient;
         private IContainer components;
         private DataGrid Grid;
