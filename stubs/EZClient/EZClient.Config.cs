@@ -10,7 +10,7 @@ using System.Text;
 
 namespace EZTech
 {
-	/// <summary>A tag read by a card reader; no reader is attached to the stand-in, so it is never raised.</summary>
+	/// <summary>A tag read by a card reader at a pump (see EZClient.ReadCard).</summary>
 	public delegate void CardReadEventHandler(int PumpID, string Tag);
 
 	public partial class EZClient
@@ -31,6 +31,16 @@ namespace EZTech
 		}
 
 		public event CardReadEventHandler CardReadEvent;
+
+		/// <summary>A reader at a pump reads a tag: the controller hands it to the client logged on (CardReadEvent).</summary>
+		public int ReadCard(int PumpID, string Tag)
+		{
+			if (!_loggedOn)
+				return NOT_LOGGED_ON_RESULT;
+			if (CardReadEvent != null)
+				CardReadEvent(PumpID, Tag);
+			return OK_RESULT;
+		}
 
 		[DllImport("KERNEL32.DLL", CharSet = CharSet.Unicode)]
 		static extern int GetPrivateProfileStringW(string Section, string Key, string Default, StringBuilder Value, int Size, string FileName);
