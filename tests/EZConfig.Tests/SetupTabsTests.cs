@@ -74,6 +74,7 @@ namespace EZConfig.Tests
 
       // Has products picked Yes in its cell, then the cursor moves on to the name.
       grid.CurrentCell = new DataGridCell(2, 3);
+      Assert.Equal(new[] { "No", "Yes" }, S.Items("Options"));
       setup.Rows[2]["Options"] = "1";
       grid.CurrentCell = new DataGridCell(2, 2);
       Assert.Equal("Yes", ServerIni("HasProducts"));
