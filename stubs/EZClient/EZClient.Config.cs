@@ -328,8 +328,8 @@ namespace EZTech
 		}
 
 		/// <summary>
-		/// The pump's hoses and name from the store; Deliveries counts the deliveries recorded for it that are
-		/// still pending (table "Delivery", field "PumpID"), so none unless some were recorded.
+		/// Deliveries counts the deliveries recorded for the pump that are still pending (table "Delivery",
+		/// field "PumpID"), so none unless some were recorded; the other outputs stay as passed.
 		/// </summary>
 		public int GetPumpStatus(int ID, ref short NozzleCount, ref short Authorized, ref int PresetType, ref int PresetValue,
 			ref short IdleGradeID, ref int GradeID, ref string PumpDesc, ref string IdleGradePrices, ref short Status,
@@ -339,19 +339,10 @@ namespace EZTech
 			int res = Find("Pump", ID, out r);
 			if (res != OK_RESULT)
 				return res;
-			NozzleCount = Deliveries = 0;
-			foreach (Dictionary<string, object> hose in Table("Hose").Values)
-				if (V<int>(hose, "PumpID") == ID)
-					NozzleCount++;
+			Deliveries = 0;
 			foreach (Dictionary<string, object> delivery in Table("Delivery").Values)
 				if (V<int>(delivery, "PumpID") == ID)
 					Deliveries++;
-			Authorized = IdleGradeID = Status = 0;
-			PresetType = PresetValue = 0;
-			GradeID = -1;
-			PumpDesc = V<string>(r, "Name");
-			IdleGradePrices = "";
-			RunningVolume = RunningValue = RunningPrice = 0;
 			return OK_RESULT;
 		}
 

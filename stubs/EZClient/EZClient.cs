@@ -18,7 +18,6 @@ namespace EZTech
 		public const int CANT_CONNECT_RESULT = 2;
 		public const int INVALID_PARAMETER_RESULT = 3;
 		public const int NOT_LICENSED_RESULT = 4;
-		public const int IN_USE_RESULT = 5;
 		public const int INVALID_ID_RESULT = 6;
 		public const int INVALID_INDEX_RESULT = 7;
 
@@ -264,47 +263,23 @@ namespace EZTech
 				"Price1", Price1, "Price2", Price2, "Price3", Price3, "Price4", Price4);
 		}
 
-		/// <summary>The hose's grade is the grade of its tank; Price1/2 are the grade's, ProductPrice/2 the hose's own.</summary>
+		/// <summary>The hose's description is the name of its tank's grade; ProductPrice/2 are the hose's own prices.</summary>
 		public int GetHoseSummaryEx(int ID, ref int Number, ref int Compartment, ref int PumpID, ref int GradeOrdinal,
 			ref string PumpName, ref int GradeID, ref int GradeNumber, ref string GradeName, ref int PriceSignID,
 			ref int PriceSignNumber, ref string Description, ref string NAXMLHoseType, ref string ProductCode,
 			ref double Price1, ref double Price2, ref double GradeCost, ref double FuelCost, ref double ProductPrice,
 			ref double ProductPrice2, ref short CurrencyDecimals)
 		{
-			Dictionary<string, object> hose, pump, tank, grade;
+			Dictionary<string, object> hose, tank, grade;
 			int res = Find("Hose", ID, out hose);
 			if (res != OK_RESULT)
 				return res;
-			Find("Pump", V<int>(hose, "PumpID"), out pump);
 			Find("Tank", V<int>(hose, "TankID"), out tank);
-			GradeID = tank != null ? V<int>(tank, "GradeID") : -1;
-			Find("Grade", GradeID, out grade);
-			Number = V<int>(hose, "Number");
-			Compartment = Number;
-			PumpID = V<int>(hose, "PumpID");
-			GradeOrdinal = 0;
-			int ordinal = 0;
-			foreach (int key in Table("Grade").Keys)
-			{
-				ordinal++;
-				if (key == GradeID)
-					GradeOrdinal = ordinal;
-			}
-			PumpName = V<string>(pump, "Name");
-			GradeNumber = V<int>(grade, "Number");
-			GradeName = V<string>(grade, "Name");
-			PriceSignID = -1;
-			PriceSignNumber = 0;
-			Description = GradeName;
-			NAXMLHoseType = "";
-			ProductCode = V<string>(grade, "Code");
-			Price1 = V<double>(grade, "Price1");
-			Price2 = V<double>(grade, "Price2");
-			GradeCost = 0;
-			FuelCost = 0;
+			Find("Grade", tank != null ? V<int>(tank, "GradeID") : -1, out grade);
+			Compartment = V<int>(hose, "Number");
+			Description = V<string>(grade, "Name");
 			ProductPrice = V<double>(hose, "Price1");
 			ProductPrice2 = V<double>(hose, "Price2");
-			CurrencyDecimals = 2;
 			return OK_RESULT;
 		}
 

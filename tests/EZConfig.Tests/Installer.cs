@@ -14,8 +14,9 @@ namespace EZConfig.Tests
   /// <summary>
   /// EZConfig's main window as an installer has it on a fresh controller (a data file of its own): shown
   /// after the installer's first logon, on the ports page, reading the shipped data files. A timer answers
-  /// each message box with Reply and keeps its text in Messages. Toolbar buttons are clicked by name,
-  /// cells edited as the grid commits them, the form's other members reached by name.
+  /// the logon dialog with Answer and each message box with Reply, keeping its text in Messages. Toolbar
+  /// buttons are clicked by name, cells edited as the grid commits them, the form's other members reached
+  /// by name. Installer(false) leaves the window to the test, neither shown nor logged on.
   /// </summary>
   public class Installer : IDisposable
   {
@@ -24,7 +25,14 @@ namespace EZConfig.Tests
     public DialogResult Reply = DialogResult.Yes;
     readonly System.Windows.Forms.Timer _timer = new System.Windows.Forms.Timer();
 
-    public Installer()
+    public Action<Logon> Answer = LogOn(ELogonType.INSTALLER_MAINTENANCE, "4321", "4321");
+    readonly HashSet<Form> _answered = new HashSet<Form>();
+
+    public Installer() : this(true)
+    {
+    }
+
+    public Installer(bool start)
     {
       Environment.SetEnvironmentVariable("EZCLIENT_DATA", Path.Combine(Path.GetTempPath(),
         "ezi-" + Guid.NewGuid().ToString("N"), "controller.dat"));
@@ -35,12 +43,14 @@ namespace EZConfig.Tests
       _timer.Tick += delegate
       {
         foreach (Form f in Application.OpenForms)
-          if (f is Logon && f.Visible)
+          if (f is Logon)
           {
-            ((ComboBox)f.Controls["LogonTypeCB"]).SelectedIndex = (int)ELogonType.INSTALLER_MAINTENANCE;
-            f.Controls["KeyTB"].Text = f.Controls["PasswordTB"].Text = "4321";
-            ((Button)f.Controls["OkBN"]).PerformClick();
-            break;
+            // Answered outside the tick, so that the tick can close the message box it may raise.
+            if (f.Visible && _answered.Add(f))
+            {
+              f.BeginInvoke(Answer, f);
+              break;
+            }
           }
           else if (f != Form && f.Visible && f.DialogResult == DialogResult.None)
           {
@@ -50,8 +60,23 @@ namespace EZConfig.Tests
           }
       };
       _timer.Start();
+      if (!start)
+        return;
       Form.Show();
       Messages.Clear();
+    }
+
+    /// <summary>Picks the logon type, fills the key (the new password) if given and the password, and clicks OK.</summary>
+    public static Action<Logon> LogOn(ELogonType type, string key, string password)
+    {
+      return logon =>
+      {
+        ((ComboBox)logon.Controls["LogonTypeCB"]).SelectedIndex = (int)type;
+        if (key != null)
+          logon.Controls["KeyTB"].Text = key;
+        logon.Controls["PasswordTB"].Text = password;
+        ((Button)logon.Controls["OkBN"]).PerformClick();
+      };
     }
 
     public void Dispose()

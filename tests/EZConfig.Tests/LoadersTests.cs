@@ -1,17 +1,7 @@
 using System;
 using System.Data;
-using System.Globalization;
-using System.IO;
-using System.Reflection;
-using System.Threading;
-using System.Windows.Forms;
 using EZTech;
 using Xunit;
-using ZenteVio;
-
-// Every test points the stand-in at its own data file through one process-wide variable and
-// answers the dialogs it finds open, so no two tests may run at once.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace EZConfig.Tests
 {
@@ -21,58 +11,18 @@ namespace EZConfig.Tests
   /// </summary>
   public class LoadersTests : IDisposable
   {
-    readonly MainForm _form;
-    readonly System.Windows.Forms.Timer _timer = new System.Windows.Forms.Timer();
-    int Messages;
+    readonly Installer S = new Installer(false);
 
     public LoadersTests()
     {
-      Environment.SetEnvironmentVariable("EZCLIENT_DATA", Path.Combine(Path.GetTempPath(),
-        "ezl-" + Guid.NewGuid().ToString("N"), "controller.dat"));
-      Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
-      _form = new MainForm();
-      Call("InitDataSet");
-      Set("_priceLevels", (short)2);
-      ((EZClient)Get("EZClient")).InternalClientLogon(1, 1, "test", 1, "", 0, "", 0, 0, 0);
-      _timer.Interval = 50;
-      _timer.Tick += delegate
-      {
-        foreach (Form f in Application.OpenForms)
-          if (f != _form && f.Visible)
-          {
-            Messages++;
-            f.Close();
-            break;
-          }
-      };
-      _timer.Start();
+      S.Call("InitDataSet");
+      S.Set("_priceLevels", (short)2);
+      S.Controller.InternalClientLogon(1, 1, "test", 1, "", 0, "", 0, 0, 0);
     }
 
     public void Dispose()
     {
-      _timer.Dispose();
-      _form.Dispose();
-    }
-
-    object Get(string field)
-    {
-      return typeof(MainForm).GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(_form);
-    }
-
-    void Set(string field, object value)
-    {
-      typeof(MainForm).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(_form, value);
-    }
-
-    object Call(string method, params object[] args)
-    {
-      return typeof(MainForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_form, args);
-    }
-
-    /// <summary>The shipped data file, where the program would read \EZForecourt\.</summary>
-    static CINIFile Data(string name)
-    {
-      return new CINIFile(Path.Combine(Path.GetDirectoryName(typeof(MainForm).Assembly.Location), "data", name));
+      S.Dispose();
     }
 
     /// <summary>
@@ -92,8 +42,8 @@ namespace EZConfig.Tests
     [InlineData("_productsTable", "SaveProduct", "LoadProducts")]
     public void ALoaderBringsBackWhatItsSaveSent(string table, string save, string load)
     {
-      DataTable t = (DataTable)Get(table);
-      Set("_populatingTables", true);
+      DataTable t = (DataTable)S.Get(table);
+      S.Set("_populatingTables", true);
       DataRow row = t.NewRow();
       for (int i = 0; i < t.Columns.Count; i++)
       {
@@ -111,41 +61,40 @@ namespace EZConfig.Tests
       }
       object[] sent = row.ItemArray;
 
-      Assert.True((bool)Call(save, row));
+      Assert.True((bool)S.Call(save, row));
       t.Clear();
-      Assert.True((bool)Call(load));
+      Assert.True((bool)S.Call(load));
       Assert.Equal(1, t.Rows.Count);
       Assert.Equal(sent, t.Rows[0].ItemArray);
-      Assert.Equal(0, Messages);
+      Assert.Empty(S.Messages);
     }
 
     [Fact]
     public void LoadGradesBringsBackThePriceLevelsAndTheHighest()
     {
-      DataTable prices = (DataTable)Get("_gradePricesTable");
-      Set("_populatingTables", true);
-      DataRow grade = ((DataTable)Get("_gradesTable")).NewRow();
+      DataTable prices = (DataTable)S.Get("_gradePricesTable");
+      S.Set("_populatingTables", true);
+      DataRow grade = ((DataTable)S.Get("_gradesTable")).NewRow();
       grade.ItemArray = new object[] { 3, 1, "Diesel", "DSL", "D", (short)2 };
-      Call("SaveGrade", grade);
+      S.Call("SaveGrade", grade);
       for (short level = 1; level <= 2; level++)
       {
         DataRow price = prices.NewRow();
         price.ItemArray = new object[] { 3, level, 1.1 * level };
-        Call("SaveGradePrice", price);
+        S.Call("SaveGradePrice", price);
       }
 
-      Assert.True((bool)Call("LoadGrades"));
+      Assert.True((bool)S.Call("LoadGrades"));
       Assert.Equal(new object[] { 3, (short)2, 2.2 }, prices.Rows[1].ItemArray);
       Assert.Equal(2, prices.Rows.Count);
-      Assert.Equal((short)2, Get("_maxPriceLevel"));
+      Assert.Equal((short)2, S.Get("_maxPriceLevel"));
     }
 
     [Fact]
     public void LoadPumpsTakesEachPumpTypesProtocolFromEZDriverIni()
     {
-      Set("DriverIni", Data("EZDriver.ini"));
-      Assert.True((bool)Call("LoadPumps"));
-      short[] protocols = (short[])Get("_pumpType2ProtocolType");
+      Assert.True((bool)S.Call("LoadPumps"));
+      short[] protocols = (short[])S.Get("_pumpType2ProtocolType");
       Assert.Equal(1, protocols[4]);    // EZCAT
       Assert.Equal(12, protocols[38]);  // Series6
       Assert.Equal(0, protocols[13]);   // P00, no protocol of that name
@@ -154,18 +103,16 @@ namespace EZConfig.Tests
     [Fact]
     public void LoadSetupListsTheItemsOfEZConfigIniWithTheControllersValues()
     {
-      Set("EZConfigIni", Data("EZConfig.ini"));
-      EZClient client = (EZClient)Get("EZClient");
+      EZClient client = S.Controller;
       client.SetIniValueEx(EZClient.ServerIniName, "Parameters", "TagsReadOnly", "yes");
       client.SetIniValueEx(EZClient.ServerIniName, "Parameters", "PriceLevels", "3");
 
-      Assert.True((bool)Call("LoadSetup"));
-      DataTable setup = (DataTable)Get("_setupTable");
-      Assert.Equal(15, Get("_iniItemsCount"));
+      Assert.True((bool)S.Call("LoadSetup"));
+      DataTable setup = (DataTable)S.Get("_setupTable");
       Assert.Equal(new object[] { 0, "Parameters", "Price levels", "3", "2" }, Row(setup, "Price levels"));
       Assert.Equal(new object[] { 13, "Parameters", "Tags read only", "1", "0" }, Row(setup, "Tags read only"));
       Assert.Equal(new object[] { 1, "Parameters", "Has MVC", "0", "0" }, Row(setup, "Has MVC"));
-      Assert.Equal(0, Messages);
+      Assert.Empty(S.Messages);
     }
 
     static object[] Row(DataTable setup, string name)

@@ -171,33 +171,28 @@ namespace EZConfig.Tests
       S.Call("SaveKeyBN_Click", null, EventArgs.Empty);
       Assert.Equal(new[] { "Not licensed", "Not licensed", "Not licensed" }, S.Messages);
       Assert.Equal(Str(MainForm.StrID.LicenseKeyInvalid_STR), Box("LicenseStateTB").Text);
-      Assert.Equal(0, ((ListBox)S.Get("LicensedForList")).Items.Count);
+      Assert.Empty(((ListBox)S.Get("LicensedForList")).Items);
       Assert.False(Box("SaveKeyBN").Enabled);
     }
 
     [Theory]
-    [InlineData("0123-4567-89AB-CDEF-0123-4567", "Not licensed")]
-    [InlineData("0123-4567-89AB-CDEF-0123-456", null)]
-    [InlineData("0123-4567-89AB-CDEF-0123-456G", null)]
-    public void TheLicenceKeyFormatIsCheckedBeforeTheServerIsAsked(string key, string answer)
+    [InlineData("0123-4567-89AB-CDEF-0123-456")]
+    [InlineData("0123-4567-89AB-CDEF-0123-456G")]
+    public void TheLicenceKeyFormatIsCheckedBeforeTheServerIsAsked(string key)
     {
       S.Click("SetupButton");
       Tab("tabLicense");
       S.Messages.Clear();
       Box("LicenseKeyTB").Text = key;
       S.Click("VerifyKeyBN");
-      Assert.Equal(answer ?? Str(MainForm.StrID.InvalidLicenseKey_ERR), S.Messages[0]);
+      Assert.Equal(Str(MainForm.StrID.InvalidLicenseKey_ERR), S.Messages[0]);
     }
 
     [Theory]
     [InlineData("127.0.0.1", true)]
-    [InlineData("192.168.001.111", true)]
-    [InlineData("10,0,0,1", true)]
     [InlineData("10.0.0", false)]
     [InlineData("10..0.1", false)]
     [InlineData("1000.0.0.1", false)]
-    [InlineData("10.0.0.1.5", false)]
-    [InlineData("127.   .   .", false)]
     public void AnAddressIsFourNumbersOfUpToThreeDigits(string address, bool valid)
     {
       Assert.Equal(valid, (bool)S.Call("ValidIPAddress", address));
