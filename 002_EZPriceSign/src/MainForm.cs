@@ -588,7 +588,7 @@ namespace EZPriceSign
     {
       short ps_el_type = (short)_priceType;
       short dec_pos = _decimals;
-      double price_val = Convert.ToDouble(PriceValue(SideA(Index)).Text);
+      double price_val = PriceValue(SideA(Index)).Text.Length >= 1 ? Convert.ToDouble(PriceValue(SideA(Index)).Text) : 0;
       PriceTypeItem Type = (PriceTypeItem)PriceLink(SideA(Index)).SelectedItem;
       int id_val = -1;
       if (Type != null)

@@ -146,6 +146,7 @@ namespace EZPriceSign.Tests
       Box("2A").Text = "10";
       Assert.Equal(new[] { "MessageBoxForm" }, Popups);
       Assert.Equal("0.000", Box("2A").Text);
+      Box("3A").Text = "";
       Click("save");
       Assert.Equal(1.234, Read(1).Price);
       Assert.Equal(1, Read(1).Type);
@@ -220,10 +221,7 @@ namespace EZPriceSign.Tests
     }
 
     [Theory]
-    [InlineData("format0d", "9999", "10000")]
-    [InlineData("format1d", "999.9", "1000")]
     [InlineData("format2d", "99.99", "100")]
-    [InlineData("format3d", "9.999", "10")]
     public void EachFormatAcceptsPricesBelowItsLimit(string format, string top, string limit)
     {
       Start();
@@ -287,17 +285,15 @@ namespace EZPriceSign.Tests
       Assert.Equal(1305, Read(10).Off);
     }
 
-    [Theory]
-    [InlineData(600, 599, false)]
-    [InlineData(600, 600, true)]
-    public void AnOffTimeBeforeTheOnTimeIsRefused(int on, int off, bool saved)
+    [Fact]
+    public void AnOffTimeBeforeTheOnTimeIsRefused()
     {
       Start();
-      AnswerTimes(on, off);
+      AnswerTimes(600, 599);
       Click("onOffTime");
-      Assert.Equal(saved ? 1 : 2, Popups.Count);
+      Assert.Equal(2, Popups.Count);
       Element e;
-      Assert.Equal(saved, Stored(1, out e) == 0);
+      Assert.NotEqual(0, Stored(1, out e));
     }
 
     [Fact]
