@@ -461,8 +461,7 @@ namespace EZConfig
         /// Portuguese interface texts, in the same order and at the same indices as StringEG. Some
         /// entries keep English or mixed wording. Only the position of an entry, not its language,
         /// decides where it appears, so each entry must stay at the index of its English
-        /// counterpart. A range quoted in a message here may differ from the one at the same
-        /// English index. Each text shows exactly what is written in this array, so a change to a
+        /// counterpart. Each text shows exactly what is written in this array, so a change to a
         /// range in one language does not carry over to the others.
         /// </summary>
         static string[] StringPT = 
@@ -528,7 +527,7 @@ namespace EZConfig
             "Nome de bomba não pode ser superior a 20 caracteres.",
             "O número físico da bomba deve ser entre 1 e 999.",
             "A combinação número físico da bomba e lado deve ser única.",
-            "O endereço da bomba deve ser entre 1 e 64.",
+            "O endereço da bomba deve ser entre 1 e 16.",
             " A combinação porta e endereço deve ser única.",
             "* PA ",
             "Esta bomba possui abastecimentos pendentes.",

@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Windows.Forms;
 
@@ -15,8 +16,18 @@ namespace EZConfig
 			if (TagsReadOnly || view == null || Grid.CurrentRowIndex < 0 || Grid.CurrentRowIndex >= view.Count)
 				return;
 			string table = view.Table.TableName;
-			if (table == "Attendants" || table == "CardClients" || table == "Products")
+			if (table != "Attendants" && table != "CardClients" && table != "Products")
+				return;
+			try
+			{
 				view[Grid.CurrentRowIndex]["Tag"] = Tag;
+			}
+			catch (Exception)
+			{
+				// Refused by the row's checks, which showed their message, as an edit in the grid is.
+				return;
+			}
+			Grid.Refresh();
 		}
 
 		/// <summary>

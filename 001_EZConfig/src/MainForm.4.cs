@@ -353,7 +353,7 @@ namespace EZConfig
 			if (!LoadZigBee())
 				return false;
 
-			if (!LoadPumps())
+			if (!LoadPumps() || !LoadHoses())
 				return false;
 
 			if (!LoadAttendants())
@@ -620,7 +620,7 @@ namespace EZConfig
 					// rejects the choice.
 					if (szName.Length < 3 || (Type == "USB" && DAL != "PUMPDRV.DLL" || Type != "USB" && DAL != "TANKDRV.DLL")) 
 					{
-						ErrorMsg = GetString(StrID.DeleteTankPort_ERR);
+						ErrorMsg = GetString(StrID.PortDriverMismatch_ERR);
 					}
 				}
 			}

@@ -169,7 +169,7 @@ namespace EZConfig {
             break;
         }
       }
-			else if (e.Column.ColumnName == "Number")
+			if (e.Column.ColumnName == "Number" && Msg.Length == 0)
       {
 				int   ZBNumber  = Convert.ToInt32(e.ProposedValue);
 

@@ -535,9 +535,7 @@ namespace EZConfig
 
 				if (physicalNumber < 1 || physicalNumber > 999)
 				{
-					// A numeric range error shows the PhysicalNumber_STR text, not a separate _ERR
-					// message.
-					error = GetString(StrID.PhysicalNumber_STR);
+					error = GetString(StrID.PhysicalNumberRange_ERR);
 				}
 				else
 				{

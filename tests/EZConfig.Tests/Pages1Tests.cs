@@ -100,8 +100,8 @@ namespace EZConfig.Tests
       Assert.Null(S.Edit(0, "SerialNo", "ZA0000/00"));
 
       // A USB port drives pumps, the others tank gauges.
-      Refused(4, "ProtocolID", 8, StrID.DeleteTankPort_ERR);
-      Refused(1, "ProtocolID", 16, StrID.DeleteTankPort_ERR);
+      Refused(4, "ProtocolID", 8, StrID.PortDriverMismatch_ERR);
+      Refused(1, "ProtocolID", 16, StrID.PortDriverMismatch_ERR);
 
       DeleteRefused(4, StrID.DeletePort_ERR, "PortsButton");
 
@@ -234,7 +234,9 @@ namespace EZConfig.Tests
       ForPumps();
       Pump(1, 1, 2);
       S.Controller.SetHosePropertiesEx3(1, 1, 1, 2, 1, 0, 0, 0, 0, 0, 1, 1, 0, 0, 1);
-      Clicks("PumpsButton", "TanksButton");
+      // Straight after a logon, before the pumps page has opened.
+      S.Call("ReloadAll", "");
+      S.Click("TanksButton");
       DeleteRefused(1, StrID.DeleteHoses_ERR, "TanksButton");
     }
 
@@ -292,7 +294,7 @@ namespace EZConfig.Tests
       ForPumps();
       Clicks("PumpsButton", "NewButton", "ExpandButton", "NewButton");
       Refused(1, "PhysicalNumber", 1, StrID.PhysicalHoseNumberUnique_ERR,
-        "PhysicalNumber", 0, StrID.PhysicalNumber_STR,
+        "PhysicalNumber", 0, StrID.PhysicalNumberRange_ERR,
         "Price1", -0.5, StrID.PriceRange_ERR,
         "MtrElecVolume", 0.0, StrID.ETotalRange_ERR);
 

@@ -96,12 +96,14 @@ namespace EZConfig.Tests
       Assert.Null(S.Edit(0, "SerialNumber", " 1234/56 "));
       // An EZPS in slot 1 takes the EZPS name.
       Assert.Null(S.Edit(0, "DeviceType", (short)11));
+      // A renumbered device takes the new number into its name.
+      Assert.Null(S.Edit(1, "Number", 7));
       S.Click("GradesButton");
       reload();
       Assert.Equal(new object[] { 5, 1, "EZPS 1", (short)11, "1234/56", 1 }, S.View[0].Row.ItemArray);
-      Assert.Equal(new object[] { 6, 2, "EZR 2", (short)5, "0000/00", 1 }, S.View[1].Row.ItemArray);
+      Assert.Equal(new object[] { 6, 7, "EZR 7", (short)5, "0000/00", 1 }, S.View[1].Row.ItemArray);
 
-      Deleted(1, Page("DeleteButton"), reload, "EZR 2", 1);
+      Deleted(1, Page("DeleteButton"), reload, "EZR 7", 1);
     }
 
     [Fact]

@@ -245,6 +245,10 @@ namespace EZConfig.Tests
       S.Click("NewButton");
       Assert.Equal(0, Client.ReadCard(1, "04A2B3C4"));
       Assert.Equal("04A2B3C4", S.View[S.Grid.CurrentRowIndex]["Tag"]);
+      // A tag the row's checks refuse is shown refused and leaves the row as it was.
+      Assert.Equal(0, Client.ReadCard(1, "04A2B3CZ"));
+      Assert.Equal(Str(MainForm.StrID.Tag_ERR), S.Messages[S.Messages.Count - 1]);
+      Assert.Equal("04A2B3C4", S.View[S.Grid.CurrentRowIndex]["Tag"]);
     }
   }
 }
