@@ -213,16 +213,14 @@ namespace ZenteVio
 								// series type 1.
 								AppendByte( (byte)( 4 - _decimals ) ); // series type
 								
-								// Unless both pumps are idle or authorised, the last two bytes are
-								// dropped; the series type byte is byte 4-_decimals, so
-								// decrementing the sum by one matches only when the removed pair
-								// sums to one.
+								// Unless both pumps are idle or authorised, the last two bytes, 0
+								// and the series type, are dropped and taken out of the sum.
 								if ( p1 == null || p2 == null || 
 									( p1.State != PumpForm.TPumpState.IDLE && p1.State != PumpForm.TPumpState.AUTHED ) ||
 									( p2.State != PumpForm.TPumpState.IDLE && p2.State != PumpForm.TPumpState.AUTHED ) 
 									)
 								{
-									_xsum--;
+									_xsum -= (byte)( 4 - _decimals );
 									_txLength -= 2;
 								}
 							break;

@@ -733,7 +733,7 @@ namespace ZenteVio
                     if (_rxLength == 4)
                     {
                         int unit = _rxBuff[1] - ADDRESS_OFFSET;
-                        _owner.Log(_lastUnit.ToString("\r\n[0->] "), _rxBuff, _rxLength);
+                        _owner.Log((unit + 1).ToString("\r\n[0->] "), _rxBuff, _rxLength);
                         if (_rxBuff[3] == ENQ && unit >= 0 && unit < _owner._pumps.Length)
                         {
                             _lastUnit = unit + 1;

@@ -47,8 +47,7 @@ namespace ZenteVio
                     _rxBuff[_rxLength++] = b;
                     _xsum ^= b;
 
-                    // The received checksum is also XORed into _xsum, but _xsum is not compared
-                    // here, so frames are accepted whatever checksum they carry.
+                    // The received checksum is also XORed into _xsum, so a good frame leaves it 0.
                     if (_hasEnd)
                     {
                         // Received a complete message
@@ -56,9 +55,9 @@ namespace ZenteVio
 
                         _owner.Log(i.ToString("\r\n[0->] "), _rxBuff, _rxLength);
                         
-                        // Pump numbers are 1-based on the wire; 0 or a number beyond the
-                        // configured pumps is logged and dropped without a reply.
-                        if (i >= 1 && i <= _owner._pumps.Length)
+                        // Pump numbers are 1-based on the wire; a bad checksum, 0 or a number
+                        // beyond the configured pumps is logged and dropped without a reply.
+                        if (_xsum == 0 && i >= 1 && i <= _owner._pumps.Length)
                         {
                             PumpForm pf = _owner._pumps[i-1];
 

@@ -81,9 +81,8 @@ namespace ZenteVio
             else if (_rxLength < 8)
             {
 
-                // A frame that fails any check is not cleared here. It stays at length 8, and the
-                // next byte goes to the final branch, which resets the length. That byte is lost
-                // even if it is '@'.
+                // A frame that fails any check is dropped at its eighth byte, so the next '@'
+                // starts a frame.
                 _rxBuff[_rxLength++] = b;
                 // For a frame to be accepted, the start code, operation 1 or 2, address 0, unit
                 // 1..16, terminator '*' and the XOR of bytes 0..5 must all match. Example: 40 01
@@ -332,6 +331,8 @@ namespace ZenteVio
                     _rxLength = 0;
 
                 }//if all correct
+                else if (_rxLength == 8)
+                    _rxLength = 0;
             }
             else
                 _rxLength = 0;

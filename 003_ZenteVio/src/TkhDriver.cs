@@ -92,21 +92,20 @@ namespace ZenteVio
 									if (pf.CurHose >= 0 &&
 										pf.CurHose < pf._hoses.Length)
 									{
-										double d = GetNumber(6, 4, _owner.PriceDecimals, false);
+										double d = Math.Round(GetNumber(6, 4, _owner.PriceDecimals, false), _owner.PriceDecimals);
 										// Presets arrive least significant pair first, so
 										// GetNumber is called with Reverse false.
 										pf.ValuePreset  = GetNumber(10, 6, _owner.ValueDecimals, false);
 										pf.VolumePreset = GetNumber(16, 6, _owner.VolumeDecimals, false);
 
-										// The requested price selects the level; exact double
-										// equality is used, so it only matches when both decode to
-										// the same value. No match leaves the pump unauthorised.
-										if (d == pf._hoses[pf.CurHose].GetPrice(1))
+										// The requested price selects the level, both rounded to the
+										// price decimals. No match leaves the pump unauthorised.
+										if (d == Math.Round(pf._hoses[pf.CurHose].GetPrice(1), _owner.PriceDecimals))
 										{
 											pf.CurLevel = 1;
 											pf.Authorise();
 										}
-										else if (d == pf._hoses[pf.CurHose].GetPrice(2))
+										else if (d == Math.Round(pf._hoses[pf.CurHose].GetPrice(2), _owner.PriceDecimals))
 										{
 											pf.CurLevel = 2;
 											pf.Authorise();

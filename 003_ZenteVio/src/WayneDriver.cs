@@ -217,14 +217,14 @@ namespace ZenteVio
                                             else if (_rxBuff[6] >= 0x3 && _rxBuff[6] <= 0x6 && hose < p._hoses.Length)
                                                 price = p._hoses[hose].GetPrice(2);
                                         }
-                                        // The price is sent as an integer with PriceDecimals
+                                        // The price is sent as a rounded integer with PriceDecimals
                                         // implied decimal places, low byte first. For example,
-                                        // 1.239 with 3 decimals becomes 1239.
+                                        // 1.299 with 3 decimals becomes 1299.
                                         for (int i = 0; i < _owner.PriceDecimals; i++)
                                             price *= 10.0;
 
                                         MakeResp(0x07, (byte)PumpIndex, _rxBuff[4], _rxBuff[6],
-                                                     (byte)(long)price, (byte)((long)price >> 8));
+                                                     (byte)(long)(price + 0.5), (byte)((long)(price + 0.5) >> 8));
                                         break;
                                     }
                                 case (0x01): //Price Load
