@@ -140,6 +140,8 @@ namespace ZenteVio.Tests
 		[InlineData("Daruma", "02 21 F0 30 21 03 C4", "02 21 F0 30 21 03 C3")]
 		[InlineData("LT", "F5 A2 D5 03", "F5 A2 D5 02")]
 		[InlineData("Aspro", "02 30 30 31 94", "02 30 30 31 93")]
+		[InlineData("G180", "4C 76 30 31 2A 5E", "4C 76 30 31 2A 5D")]
+		[InlineData("Safe", "40 01 00 33 00 01 74 2A", "40 01 00 33 00 01 73 2A")]
 		public void BadChecksumIsDropped(string Protocol, string Bad, string Good)
 		{
 			Start(Protocol, 2);
@@ -147,15 +149,31 @@ namespace ZenteVio.Tests
 			Assert.NotEqual("", Rx(Good));
 		}
 
+		// The frame is still logged under the pump (Aspro: unit) it addresses.
 		[Theory]
-		[InlineData("Ceibo", "3A 30 33 53 34 41 0D 0A")]
-		[InlineData("Tatsuno", "04 42 51 05")]
-		[InlineData("Aspro", "02 30 30 32 94")]
-		[InlineData("Wayne", "00 00 19 E6 FF")]
-		public void AddressBeyondThePumpsGetsNoReply(string Protocol, string Request)
+		[InlineData("Ceibo", "3A 30 33 53 34 41 0D 0A", 3)]
+		[InlineData("Tatsuno", "04 42 51 05", 3)]
+		[InlineData("Aspro", "02 30 30 32 94", 2)]
+		[InlineData("Wayne", "00 00 19 E6 FF", 3)]
+		public void AddressBeyondThePumpsGetsNoReply(string Protocol, string Request, int Logged)
 		{
 			Start(Protocol, 2);
 			Assert.Equal("", Rx(Request));
+			Assert.Contains("[" + Logged + "->] " + Request, _form.Controls.Find("LogTB", true)[0].Text);
+		}
+
+		// A lifted hose at a price of three decimals: Wayne's price query sends 1.299 as 1299,
+		// Tkh's authorise at 2.345 starts the delivery, and after the controller sets 2 decimals
+		// Aspro's totaliser reply, short of its last two bytes, ends in the right checksum.
+		[Theory]
+		[InlineData("Wayne", 1.299, "00 00 0F F0 00 FF 00 FF 00 FF 00 FF FF", "00 00 0F F0 00 FF 00 FF 13 EC 05 FA FF")]
+		[InlineData("Tkh", 2.345, "F0 0F A5 5A 00 FF 45 BA 23 DC 00 FF 00 FF 00 FF 00 FF 00 FF 00 FF", "90 6F")]
+		[InlineData("Aspro", 1.299, "12 30 30 31 02 A5 00 30 30 31 91", "3F 31 33 30 00 00 00 00 30")]
+		public void PriceDecimals(string Protocol, double Price, string Request, string Reply)
+		{
+			Start(Protocol, 1);
+			Lift()._hoses[0].SetPrice(Price, 1);
+			Assert.EndsWith(Reply, Rx(Request));
 		}
 
 		[Fact]
