@@ -169,7 +169,7 @@ namespace ZenteVio.Tests
 		[InlineData("Wayne", 1.299, "00 00 0F F0 00 FF 00 FF 00 FF 00 FF FF", "00 00 0F F0 00 FF 00 FF 13 EC 05 FA FF")]
 		[InlineData("Tkh", 2.345, "F0 0F A5 5A 00 FF 45 BA 23 DC 00 FF 00 FF 00 FF 00 FF 00 FF 00 FF", "90 6F")]
 		[InlineData("Aspro", 1.299, "12 30 30 31 02 A5 00 30 30 31 91", "3F 31 33 30 00 00 00 00 30")]
-		public void PriceDecimals(string Protocol, double Price, string Request, string Reply)
+		public void PricesOfThreeDecimalsAreSentAndMatched(string Protocol, double Price, string Request, string Reply)
 		{
 			Start(Protocol, 1);
 			Lift()._hoses[0].SetPrice(Price, 1);
