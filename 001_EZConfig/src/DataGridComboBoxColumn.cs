@@ -529,7 +529,9 @@ namespace EZConfig
 				// A second Edit before Commit (the grid may edit a cell twice) drops the first
 				// subscription, so the selection below does not mark the cell as edited.
 				myComboBox.SelectedValueChanged -= new EventHandler(this.ComboBoxValueChanged);
-				long ColValue = System.Convert.ToInt32(this.GetColumnValueAtRow(source, rowNum).ToString());
+				// An empty or null stored value reads as 0.
+				long ColValue;
+				long.TryParse(System.Convert.ToString(this.GetColumnValueAtRow(source, rowNum)), out ColValue);
 				// Falls back to the first item when the stored value matches none.
 				myComboBox.SelectedIndex = 0;
 

@@ -186,7 +186,7 @@ namespace EZConfig
             iRetCode = EZClient.GetIniValueEx("EZLicense.ini", "Application", GetPasswordKey(LogonType),
                                               ref Password);
             EZClient.ClientLogoff();
-            return 0;
+            return iRetCode;
 		}
 
 		public int SetServerPassword(ELogonType LogonType, string Password)
@@ -204,7 +204,7 @@ namespace EZConfig
             iRetCode = EZClient.SetIniValueEx("EZLicense.ini", "Application", GetPasswordKey(LogonType),
                                               Password);
             EZClient.ClientLogoff();
-            return 0;
+            return iRetCode;
 		}
 
         private static string getHash(string text)

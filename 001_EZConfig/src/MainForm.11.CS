@@ -29,7 +29,7 @@ namespace EZConfig
 			{
 				if ((int)row["ProtocolID"] > 1)
 				{
-					if ((((string)row["Name"]).Substring(0,3)).ToUpper() == "USB")
+					if (((string)row["Name"]).ToUpper().StartsWith("USB"))
 					{
 						usbPortFound = true;
 						break;

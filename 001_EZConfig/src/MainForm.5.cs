@@ -425,9 +425,8 @@ namespace EZConfig {
 			foreach ( DataRow dr in _portsTable.Rows )
 			{
 				// Only ports whose name starts with "USB" and whose protocol ranks above
-				// PROTOCOL_AC_DEVICE are offered; a port name shorter than three characters makes
-				// Substring throw.
-				if ((dr["Name"].ToString().Substring(0,3).ToUpper() == "USB") && (int)dr["ProtocolID"] > (int)EZConfigLib.XProtocol.PROTOCOL_AC_DEVICE )
+				// PROTOCOL_AC_DEVICE are offered.
+				if ((dr["Name"].ToString().ToUpper().StartsWith("USB")) && (int)dr["ProtocolID"] > (int)EZConfigLib.XProtocol.PROTOCOL_AC_DEVICE )
 				{
 					ComboCol.AddItem( (int)dr["ID"], (string)dr["Name"] );
 				}
@@ -734,7 +733,7 @@ namespace EZConfig {
 			ts.HeaderText = GetString(StrID.Number_STR);
 			ts.ReadOnly = AttendantsReadOnly;
 			ts.Width = 70;
-			ts.TextBox.MaxLength = 3;
+			ts.TextBox.MaxLength = 4;
 			ts.Format = "D";		// decimal number
 			ts.Alignment = HorizontalAlignment.Center;
 			ts1.GridColumnStyles.Add(ts);

@@ -653,7 +653,7 @@ namespace EZConfig
 			ColumnStyle.HeaderText = GetString(StrID.Number_STR);
 			ColumnStyle.ReadOnly = ProductsReadOnly;
 			ColumnStyle.Width = 70;
-			ColumnStyle.TextBox.MaxLength = 3;
+			ColumnStyle.TextBox.MaxLength = 8;
 			ColumnStyle.Format = "D";
 			ColumnStyle.ReadOnly = ProductsReadOnly;
 			ColumnStyle.Alignment = System.Windows.Forms.HorizontalAlignment.Center;

@@ -351,7 +351,7 @@ namespace EZConfig
          tbc.HeaderText = GetString(StrID.Number_STR);
          tbc.ReadOnly = ClientsReadOnly;
          tbc.Width = 70;
-         tbc.TextBox.MaxLength = 3;
+         tbc.TextBox.MaxLength = 4;
          tbc.Format = "D";
          tbc.Alignment = HorizontalAlignment.Center;
          cardClientsTS.GridColumnStyles.Add(tbc);

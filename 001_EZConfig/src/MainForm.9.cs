@@ -169,6 +169,8 @@ namespace EZConfig
 						}
 					}
 				}
+				// A value refused above may not convert below, so its message is shown first.
+				ProcessError(sError);
 				{
 					int iID = Convert.ToInt32(e.Row["ID"]);
 					int iPumpPortID = e.Column.ColumnName == "PumpPortID" ? Convert.ToInt32(e.ProposedValue) : Convert.ToInt32(e.Row["PumpPortID"]);
@@ -355,6 +357,7 @@ namespace EZConfig
 							iSlot = 1;
 						}
 						if(iSlot == SlotZBID) {
+							Address = (short)(slotAddMax[iSlot - 1] + 1);
 							break;
 						}
 					}

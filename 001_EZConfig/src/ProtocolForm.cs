@@ -47,6 +47,8 @@ namespace EZConfig
 				this.ForceSpeedComboBox.SelectedIndex=2;
 				this.ForceSpeedComboBox.Enabled=false;
 			}
+			else
+				this.ForceSpeedComboBox.Enabled=true;
 
 		}
 		private void BaudRateComboBox_SelectedIndexChanged(object sender, System.EventArgs e)

@@ -58,6 +58,12 @@ namespace EZTech
 			if (s != "" && s != "<local>" && s != "127.0.0.1" && s != "localhost")
 				return CANT_CONNECT_RESULT;
 			_loggedOn = true;
+			// A controller keeps the logon passwords in its EZLicense.ini, there from its first start.
+			if (!File.Exists(IniPath("EZLicense.ini")))
+			{
+				Directory.CreateDirectory(ServerFolder);
+				File.WriteAllText(IniPath("EZLicense.ini"), "[Application]\r\n");
+			}
 			return OK_RESULT;
 		}
 

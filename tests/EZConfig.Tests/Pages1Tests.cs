@@ -78,17 +78,18 @@ namespace EZConfig.Tests
     {
       Assert.Equal(12, S.View.Count);
       S.Click("NewButton");
-      Assert.Null(S.Edit(12, "Name", "10.0.0.7"));
+      Assert.Null(S.Edit(12, "Name", "P9"));
       Assert.Null(S.Edit(0, "ProtocolID", 8));
       Assert.Null(S.Edit(0, "SerialNo", "2m1234/56"));
-      Clicks("GradesButton", "PortsButton");
-      Assert.Equal(new object[] { 13, 13, "10.0.0.7", 21, (short)5, "" }, S.View[12].Row.ItemArray);
+      // A name under 3 characters is saved, and the pages that list the USB ports open.
+      Clicks("ZigBeeButton", "PumpsButton", "PortsButton");
+      Assert.Equal(new object[] { 13, 13, "P9", 21, (short)5, "" }, S.View[12].Row.ItemArray);
       Assert.Equal(new object[] { 1, 1, "USB1", 8, (short)0, "2m1234/56" }, S.View[0].Row.ItemArray);
 
       S.Click("DeleteButton", 12);
       S.Click("PortsButton");
       Assert.Equal(12, S.View.Count);
-      Assert.Equal(Msg(StrID.DeleteConfirm_STR) + "10.0.0.7\" ?", S.Messages[S.Messages.Count - 1]);
+      Assert.Equal(Msg(StrID.DeleteConfirm_STR) + "P9\" ?", S.Messages[S.Messages.Count - 1]);
     }
 
     [Fact]
@@ -274,6 +275,7 @@ namespace EZConfig.Tests
       // Pump 2 is the second side of pump number 1.
       Refused(1, "Side", 1, StrID.PhysicalPumpNumberUnique_ERR,
         "Address", 17, StrID.AddressRange_ERR,
+        "Address", "x", StrID.AddressRange_ERR,
         "Address", 1, StrID.AddressUnique_ERR,
         "MuxSlotZBID", 1, StrID.InvalidMuxSlot_ERR);
       // Series6 (protocol 12) wants address 1 on a slot above 4, and that slot to itself.
