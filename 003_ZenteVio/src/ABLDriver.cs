@@ -44,6 +44,11 @@ namespace ZenteVio
             }
             else if (_rxLength > 0)
             {
+                if (_rxLength >= _rxBuff.Length)
+                {
+                    _rxLength = 0;
+                    return;
+                }
                 // After the '%' has been seen, two more bytes (the CRC) are stored. The next byte
                 // is the terminator, and it is checked before it is stored.
                 if (_endCount < 3)

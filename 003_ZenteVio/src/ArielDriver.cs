@@ -127,8 +127,8 @@ namespace ZenteVio
 										{
 											AppendByte( 0x60 );
 											p._hoses[0].SetPrice( GetCurrency( 4, 2, _owner.PriceDecimals ), 1 );
-											if ( iUnit + 1 < _owner._pumps.Length )
-												_owner._pumps[ iUnit + 1 ]._hoses[0].SetPrice( GetCurrency( 4, 2, _owner.PriceDecimals ), 1 );
+											if ( ( iUnit ^ 1 ) < _owner._pumps.Length )
+												_owner._pumps[ iUnit ^ 1 ]._hoses[0].SetPrice( GetCurrency( 4, 2, _owner.PriceDecimals ), 1 );
 										}
 										else
 											Append( p._hoses[0].GetPrice( 1 ), 2, _owner.PriceDecimals );

@@ -11,10 +11,10 @@ namespace ZenteVio
 	public class CHose
 	{
         /// <summary>
-        /// Totals and prices are written back here in the finaliser, so they are saved only when
-        /// the object is collected; the INI writer and owner form must still be usable then.
+        /// Totals and prices are written back here when the pump is disposed, with the main window
+        /// or when the pump count drops, on the UI thread that uses the INI writer.
         /// </summary>
-        ~CHose()
+        public void Save()
         {
             // SAVE CONFIGURATION TO INI FILE
             String IniSection = "Pump" + _owner.Number.ToString("00") + "Hose" + _number.ToString("0");

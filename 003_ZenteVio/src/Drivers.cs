@@ -353,7 +353,7 @@ namespace ZenteVio
             }
             else
             {
-                if (_rxLength >= _rxBuff.Length)
+                if (_rxLength == 0 || _rxLength >= _rxBuff.Length)
                 {
                     _rxLength = 0;
                     return;
@@ -936,8 +936,9 @@ namespace ZenteVio
                     if (_rxLength >= 7 && _rxBuff[_rxLength - 2] == ETX)
                     {
                         int unit = _rxBuff[1] - ADDRESS_OFFSET;
-                        _lastUnit = unit + 1;
-                        _owner.Log(_lastUnit.ToString("\r\n[0->] "), _rxBuff, _rxLength);
+                        _owner.Log((unit + 1).ToString("\r\n[0->] "), _rxBuff, _rxLength);
+                        if (unit >= 0 && unit < _owner._pumps.Length)
+                            _lastUnit = unit + 1;
                         if (!LastByte)
                             break;
                         if (unit >= 0 && unit < _owner._pumps.Length)

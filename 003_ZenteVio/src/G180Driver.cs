@@ -35,8 +35,8 @@ namespace ZenteVio
                 }
 
                 // The '*' marks the end, so the very next byte is the checksum and completes the
-                // frame.
-                if (b == '*')
+                // frame, even when it is '*' itself.
+                if (b == '*' && !_hasEnd)
                 {
                     _rxBuff[_rxLength++] = b;
                     _xsum ^= b;

@@ -127,6 +127,10 @@ namespace ZenteVio
                             pf.CancelAuth();
                             AppendByte(0xCA);
                             break;
+
+                        default:
+                            _rxLength = 0;
+                            return;
                     }
                     FinishTxMsg(PumpIndex);
                 }

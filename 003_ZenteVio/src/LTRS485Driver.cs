@@ -108,7 +108,8 @@ namespace ZenteVio
 							AppendByte(0xB3); 
 							break;
 						default: 
-							break;
+							_rxLength = 0;
+							return;
 					}
 					FinishTxMsg(PumpNum);
 				}

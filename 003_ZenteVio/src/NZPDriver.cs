@@ -20,6 +20,11 @@ namespace ZenteVio
             }
             else
             {
+                if (_rxLength >= _rxBuff.Length)
+                {
+                    _rxLength = 0;
+                    return;
+                }
                 _rxBuff[_rxLength++] = b;
                 // Ten bytes is the shortest frame that can hold a full message, so no checks run
                 // until that many have arrived.
@@ -40,8 +45,7 @@ namespace ZenteVio
                 // is the checksum. If no CR LF is found yet, the loop stops short of the end.
                 for (i = 3; i + 3 <= _rxLength && !(_rxBuff[i + 1] == 0x0d && _rxBuff[i + 2] == 0x0a); i++)
                     sum += _rxBuff[i];
-                // The frame stays open while more bytes are awaited, but _rxLength is never capped
-                // here.
+                // The frame stays open while more bytes are awaited, up to the buffer's length.
                 if (i + 3 > _rxLength) return;	//wait for whole message
 
                 // The checksum is the complement of the sum, keeping only its low six bits, plus

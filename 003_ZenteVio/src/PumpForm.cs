@@ -321,6 +321,9 @@ namespace ZenteVio
 		{
 			if (disposing && components != null)
 				components.Dispose();
+			if (disposing)
+				foreach (CHose h in _hoses)
+					h.Save();
 			base.Dispose(disposing);
 		}
 

@@ -11,8 +11,9 @@ namespace ZenteVio
     {
         private bool _4HoseProtocol = true;
         private bool _minnow = false;
-        private long _lastTicks = 0;
-        private long _endDelPolls = 0;
+        // One count per pump address (five bits).
+        private long[] _lastTicks = new long[32];
+        private long[] _endDelPolls = new long[32];
 
         public WayneDriver(MainForm mf) : base(mf) { }
 
@@ -107,8 +108,8 @@ namespace ZenteVio
                             // ml, plus 10. For example, 1.000 l gives 1071402 + 10. With no volume
                             // this gives exactly 10, so the last non-zero count is sent again
                             // instead and the counter does not fall back to zero between sales.
-                            long v = (long)(Math.Max(p.CurVolume, p.DelVolume) * 1000.0 * 8192 / 7646 + 0.5) + 10; if (v == 10) v = _lastTicks;
-                            else _lastTicks = v;
+                            long v = (long)(Math.Max(p.CurVolume, p.DelVolume) * 1000.0 * 8192 / 7646 + 0.5) + 10; if (v == 10) v = _lastTicks[PumpIndex];
+                            else _lastTicks[PumpIndex] = v;
                             // The low three bits give the hose, with 7 meaning no hose is up. Bit
                             // 3 marks authorised or flowing, and 0x80 marks a finished sale or the
                             // spare flag.
@@ -116,31 +117,31 @@ namespace ZenteVio
 
                             switch (p.State)
                             {
-                                case (PumpForm.TPumpState.IDLE): _endDelPolls = 0;
+                                case (PumpForm.TPumpState.IDLE): _endDelPolls[PumpIndex] = 0;
                                     p._spare = 0;
                                     break;
-                                case (PumpForm.TPumpState.AUTHED): h = (byte)(h | 0x08); _endDelPolls = 0;
+                                case (PumpForm.TPumpState.AUTHED): h = (byte)(h | 0x08); _endDelPolls[PumpIndex] = 0;
                                     break;
-                                case (PumpForm.TPumpState.CALLING): _endDelPolls = 0;
+                                case (PumpForm.TPumpState.CALLING): _endDelPolls[PumpIndex] = 0;
                                     p._spare = 0;
                                     break;
                                 case (PumpForm.TPumpState.DELIVERY_STARTING): p._spare = 0x01;
                                     h = (byte)(h | 0x08);
-                                    _endDelPolls = 0;
+                                    _endDelPolls[PumpIndex] = 0;
                                     break;
                                 case (PumpForm.TPumpState.DELIVERING): h = (byte)(h | 0x08);
-                                    _endDelPolls = 0;
+                                    _endDelPolls[PumpIndex] = 0;
                                     break;
                                 case (PumpForm.TPumpState.DELIVERY_FINISHING): h = (byte)(h | 0x08);
-                                    _endDelPolls = 0;
+                                    _endDelPolls[PumpIndex] = 0;
                                     break;
                                 // A finished sale is reported for three status polls in a row and
                                 // then cleared, which gives the controller time to read it. Any
                                 // other state sets the count back to zero.
                                 case (PumpForm.TPumpState.DELIVERY_FINISHED):
                                     h = (byte)(h | 0x80);
-                                    _endDelPolls++;
-                                    if (_endDelPolls >= 3)
+                                    _endDelPolls[PumpIndex]++;
+                                    if (_endDelPolls[PumpIndex] >= 3)
                                     {
                                         p._spare = 0;
                                         p.ClearDelivery();
@@ -148,7 +149,7 @@ namespace ZenteVio
                                     break;
                                 case (PumpForm.TPumpState.TEMP_STOPPED):
                                     h = (byte)(h | 0x08 | 0x10 | 0x40);
-                                    _endDelPolls = 0;
+                                    _endDelPolls[PumpIndex] = 0;
                                     break;
                                 default:
                                     break;
@@ -214,7 +215,7 @@ namespace ZenteVio
                                             hose = _rxBuff[6] % 3;
                                             if (_rxBuff[6] >= 0x0 && _rxBuff[6] < 0x3 && hose < p._hoses.Length) //volume
                                                 price = p._hoses[hose].GetPrice(1);
-                                            else if (_rxBuff[6] >= 0x3 && _rxBuff[6] <= 0x6 && hose < p._hoses.Length)
+                                            else if (_rxBuff[6] >= 0x3 && _rxBuff[6] < 0x6 && hose < p._hoses.Length)
                                                 price = p._hoses[hose].GetPrice(2);
                                         }
                                         // The price is sent as a rounded integer with PriceDecimals

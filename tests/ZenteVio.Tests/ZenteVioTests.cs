@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -29,14 +30,10 @@ namespace ZenteVio.Tests
 		LinkForm _form;
 
 		/// <summary>
-		/// The hoses would write their totals to the ini file when finalised, at the latest when
-		/// the test run ends, so they are told not to.
+		/// Disposing the form writes the hoses' totals to the ini file, which is then deleted.
 		/// </summary>
 		public void Dispose()
 		{
-			foreach (PumpForm p in _form._pumps)
-				foreach (CHose h in p._hoses)
-					GC.SuppressFinalize(h);
 			_form.Dispose();
 			File.Delete(_ini);
 		}
@@ -91,7 +88,7 @@ namespace ZenteVio.Tests
 		}
 
 		// A status request to pump 1 of two idle pumps (Tatsuno: the first poll, answered with
-		// its version request).
+		// its version request; G180 twice, the second with a byte more, so its checksum is '*').
 		[Theory]
 		[InlineData("Ceibo", "3A 30 31 53 34 43 0D 0A", "3A 30 31 73 31 31 43 41 0D 0A")]
 		[InlineData("Bennet", "AA 01 00 FF", "AA 01 0F 00 00 00 00 00 00 00 00 00 00 00 00 41 41 40 2E")]
@@ -101,6 +98,7 @@ namespace ZenteVio.Tests
 		[InlineData("Aspro", "02 30 30 31 93", "02 30 30 31 0F 0F 80 80 31 E2")]
 		[InlineData("Daruma", "02 21 F0 30 21 03 C3", "02 F0 21 30 21 21 30 30 30 30 30 30 30 30 30 30 30 30 30 30 30 30 30 30 23 35 03 F4")]
 		[InlineData("G180", "4C 76 30 31 2A 5D", "4D 76 30 31 2D 20 30 30 30 30 30 30 2A 50")]
+		[InlineData("G180", "4C 76 30 31 77 2A 2A", "4D 76 30 31 2D 20 30 30 30 30 30 30 2A 50")]
 		[InlineData("LT", "F5 A2 D5 02", "F5 A3 98 D5 1B")]
 		[InlineData("LTRS485", "F5 01 A2 D5 03", "F5 01 A3 98 D5 1A")]
 		[InlineData("NP", "00 0B", "0B 00 FF")]
@@ -149,6 +147,27 @@ namespace ZenteVio.Tests
 			Assert.NotEqual("", Rx(Good));
 		}
 
+		// A frame start followed by bytes that never end it is dropped at the buffer's end, and the
+		// next frame is answered.
+		[Theory]
+		[InlineData("ABL", "3A", "3A 31 7C 52 7C 25 21 DF 3F")]
+		[InlineData("NZP", "7F 2A 54 31", "7F 2A 54 31 30 30 30 6E 0D 0A")]
+		public void EndlessFrameIsDropped(string Protocol, string Head, string Good)
+		{
+			Start(Protocol, 2);
+			Assert.Equal("", Rx(Head + string.Concat(Enumerable.Repeat(" 30", 300))));
+			Assert.NotEqual("", Rx(Good));
+		}
+
+		// Tatsuno: after a frame beyond the pumps an ACK1 is answered for the pump last addressed.
+		[Fact]
+		public void AckAfterAFrameBeyondThePumps()
+		{
+			Start("Tatsuno", 2);
+			Assert.Equal("", Rx("02 50 41 30 30 03 12"));
+			Assert.Equal("04", Rx("10 31"));
+		}
+
 		// The frame is still logged under the pump (Aspro: unit) it addresses.
 		[Theory]
 		[InlineData("Ceibo", "3A 30 33 53 34 41 0D 0A", 3)]
@@ -174,6 +193,47 @@ namespace ZenteVio.Tests
 			Start(Protocol, 1);
 			Lift()._hoses[0].SetPrice(Price, 1);
 			Assert.EndsWith(Reply, Rx(Request));
+		}
+
+		// Ariel: a price set through the second pump of unit 1 sets its first pump too, and not
+		// the first pump of unit 2.
+		[Fact]
+		public void PriceSetThroughTheSecondPumpOfAUnit()
+		{
+			Start("Ariel", 3);
+			Assert.Equal("AA 01 02 60 C9", Rx("AA 01 04 44 E2 04 0D"));
+			Assert.Equal(1.25, Pump(1)._hoses[0].GetPrice(1));
+			Assert.Equal(0, Pump(3)._hoses[0].GetPrice(1));
+		}
+
+		// Wayne: idle pump 2, polled between the polls of pump 1's finished sale, reports no
+		// volume of its own, and the sale is cleared after three polls of pump 1.
+		[Fact]
+		public void WaynePumpsCountApart()
+		{
+			Start("Wayne", 2);
+			PumpForm p = Lift();
+			p.Authorise();
+			Flow(p, "FastRB", 6);
+			p._hoses[0]._hoseCB.Checked = false;
+			p.Step();
+			for (int k = 0; k < 3; k++)
+			{
+				Assert.Equal(PumpForm.TPumpState.DELIVERY_FINISHED, p.State);
+				Rx("00 00 09 F6 FF");
+				Assert.Equal("00 00 11 EE 00 FF 00 FF 20 DF 07 F8 FF", Rx("00 00 11 EE FF"));
+			}
+			Assert.Equal(PumpForm.TPumpState.IDLE, p.State);
+		}
+
+		// Closing writes each hose's prices to the ini file.
+		[Fact]
+		public void ClosingSavesThePrices()
+		{
+			Start("Ceibo", 1);
+			Lift();
+			_form.Close();
+			Assert.Contains("Price1=1.250", File.ReadAllText(_ini));
 		}
 
 		[Fact]
