@@ -48,7 +48,9 @@ namespace EZConfig
 				this.ForceSpeedComboBox.Enabled=false;
 			}
 			else
+			{
 				this.ForceSpeedComboBox.Enabled=true;
+			}
 
 		}
 		private void BaudRateComboBox_SelectedIndexChanged(object sender, System.EventArgs e)
