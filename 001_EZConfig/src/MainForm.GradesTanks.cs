@@ -1122,4 +1122,4 @@ namespace EZConfig
 
 		#endregion Tanks
     } //public class MainForm : Form
-} // namespace SyroBex
+} // namespace EZConfig
