@@ -28,7 +28,7 @@ namespace EZPriceSign
       this.format2dToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
       this.format3dToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
       this.onOffTimeToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-      this.exitToolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
+      this.actionsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
       this.turnOffToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
       this.saveToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
       this.discardToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -88,7 +88,7 @@ namespace EZPriceSign
       // 
       this.mainMenuStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
       this.settingsToolStripMenuItem,
-      this.exitToolStripMenuItem1});
+      this.actionsToolStripMenuItem});
       this.mainMenuStrip.Location = new System.Drawing.Point(0, 0);
       this.mainMenuStrip.Name = "mainMenuStrip";
       this.mainMenuStrip.Size = new System.Drawing.Size(573, 24);
@@ -180,17 +180,17 @@ namespace EZPriceSign
       this.onOffTimeToolStripMenuItem.Text = "On/Off time";
       this.onOffTimeToolStripMenuItem.Click += new System.EventHandler(this.onOffTimeToolStripMenuItem_Click);
       // 
-      // exitToolStripMenuItem1
+      // actionsToolStripMenuItem
       // 
-      this.exitToolStripMenuItem1.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+      this.actionsToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
       this.turnOffToolStripMenuItem,
       this.saveToolStripMenuItem,
       this.discardToolStripMenuItem,
       this.exitToolStripMenuItem,
       this.aboutToolStripMenuItem});
-      this.exitToolStripMenuItem1.Name = "exitToolStripMenuItem1";
-      this.exitToolStripMenuItem1.Size = new System.Drawing.Size(59, 20);
-      this.exitToolStripMenuItem1.Text = "Actions";
+      this.actionsToolStripMenuItem.Name = "actionsToolStripMenuItem";
+      this.actionsToolStripMenuItem.Size = new System.Drawing.Size(59, 20);
+      this.actionsToolStripMenuItem.Text = "Actions";
       // 
       // turnOffToolStripMenuItem
       // 
@@ -556,7 +556,7 @@ namespace EZPriceSign
     private System.Windows.Forms.ToolStripMenuItem hosePriceToolStripMenuItem;
     private System.Windows.Forms.ToolStripMenuItem gradePriceToolStripMenuItem;
     private System.Windows.Forms.ToolStripMenuItem mirrorPricesToolStripMenuItem;
-    private System.Windows.Forms.ToolStripMenuItem exitToolStripMenuItem1;
+    private System.Windows.Forms.ToolStripMenuItem actionsToolStripMenuItem;
     private System.Windows.Forms.ComboBox PriceLinkCB1B;
     private System.Windows.Forms.TextBox PriceValueTB1B;
     private System.Windows.Forms.ComboBox PriceLinkCB2B;

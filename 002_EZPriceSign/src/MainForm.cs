@@ -263,7 +263,7 @@ namespace EZPriceSign
       format1dToolStripMenuItem.Text = GetString(StrID.Format31_STR);
       format2dToolStripMenuItem.Text = GetString(StrID.Format22_STR);
       format3dToolStripMenuItem.Text = GetString(StrID.Format13_STR);
-      exitToolStripMenuItem1.Text = GetString(StrID.Actions_STR);
+      actionsToolStripMenuItem.Text = GetString(StrID.Actions_STR);
       saveToolStripMenuItem.Text = GetString(StrID.Save_STR);
       discardToolStripMenuItem.Text = GetString(StrID.Discard_STR);
       exitToolStripMenuItem.Text = GetString(StrID.Exit_STR);
