@@ -587,7 +587,6 @@ namespace EZPriceSign
     bool SavePrice(short Index)
     {
       short ps_el_type = (short)_priceType;
-      short dec_pos = _decimals;
       double price_val = PriceValue(SideA(Index)).Text.Length >= 1 ? Convert.ToDouble(PriceValue(SideA(Index)).Text) : 0;
       PriceTypeItem Type = (PriceTypeItem)PriceLink(SideA(Index)).SelectedItem;
       int id_val = -1;
@@ -602,7 +601,7 @@ namespace EZPriceSign
             ps_el_type = (short)TPriceSignElementType.GRADE_LEVEL2_PS_EL_TYPE;
         }
       }
-      if (!GoodResult(EZClient.SetPriceSignElement(Index, ps_el_type, id_val, dec_pos,
+      if (!GoodResult(EZClient.SetPriceSignElement(Index, ps_el_type, id_val, _decimals,
         price_val, (short)_globalState, _onTime, _offTime), "SetPriceSignElement"))
         return false;
       return true;
