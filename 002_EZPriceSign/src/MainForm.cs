@@ -199,12 +199,12 @@ namespace EZPriceSign
     /// </summary>
     public static string GetString(StrID ID)
     {
-      if (System.Windows.Forms.Application.CurrentCulture.Name.Substring(0, 2).ToUpper() == "ES")
+      if (Application.CurrentCulture.Name.Substring(0, 2).ToUpper() == "ES")
       {
         if ((int)ID >= StringSP.GetLowerBound(0) && (int)ID <= StringSP.GetUpperBound(0))
           return StringSP[(int)ID];
       }
-      else if (System.Windows.Forms.Application.CurrentCulture.Name.Substring(0, 2).ToUpper() == "PT")
+      else if (Application.CurrentCulture.Name.Substring(0, 2).ToUpper() == "PT")
       {
         if ((int)ID >= StringPT.GetLowerBound(0) && (int)ID <= StringPT.GetUpperBound(0))
           return StringPT[(int)ID];
