@@ -22,7 +22,7 @@ namespace ZenteVio
 
             for (int i = 0; i < Len; i++)
             {
-                CRC ^= (ushort)Buffer[i];
+                CRC ^= Buffer[i];
                 for (int j = 0; j < 8; j++)
                 {
                     if ((CRC & 1) == 1)
@@ -40,7 +40,7 @@ namespace ZenteVio
         {
             if (_rxLength == 0 && b == 0x3a)
             {
-                _rxBuff[0] = (byte)b; _rxLength = 1; _endCount = 0;
+                _rxBuff[0] = b; _rxLength = 1; _endCount = 0;
             }
             else if (_rxLength > 0)
             {

@@ -506,7 +506,7 @@ namespace ZenteVio
 			}
 			for ( int i = 0; i < Width; ++i )
 				if ( _txBuff[ _txLength + i ] == 0x30 ) // zero
-					_txBuff[ _txLength + i ] = (byte)0x3F;
+					_txBuff[ _txLength + i ] = 0x3F;
 				else
 					break;
 			

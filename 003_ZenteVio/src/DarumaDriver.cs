@@ -212,11 +212,11 @@ namespace ZenteVio
 	        _txLength = 0;
 	        // STX is appended before _xsum is reset, so the checksum starts at 0xF0, matching the
 	        // receive check.
-	        AppendByte((byte)2);
+	        AppendByte(2);
 
 	        _xsum = 0;
 	        
-                AppendByte((byte)0xF0);
+                AppendByte(0xF0);
                 AppendByte(Unit);
                 AppendByte(MsgType);
 		}
