@@ -132,7 +132,6 @@ namespace ZenteVio
                 }
 
                 PumpForm p = _owner._pumps[PumpIndex - 1];
-                char MsgType = (char)_rxBuff[6];
                 _txLength = 0;
                 AppendByte(0x3A);
                 // The checksum is reset after the ':' start byte so it covers only the address
