@@ -644,16 +644,16 @@ namespace ZenteVio
         /// Per-unit flags for pending unsolicited replies. The arrays are sized by MaxPumps, so
         /// unit indexes must stay below 16.
         /// </summary>
-        private bool[] _statusRequested = new bool[16];
-        private bool[] _totalsRequested = new bool[16];
-        private bool[] _crcRequested = new bool[16];
-        private bool[] _powerOnRequested = new bool[16];
+        private bool[] _statusRequested = new bool[MaxPumps];
+        private bool[] _totalsRequested = new bool[MaxPumps];
+        private bool[] _crcRequested = new bool[MaxPumps];
+        private bool[] _powerOnRequested = new bool[MaxPumps];
         /// <summary>
         /// Seeded with ERROR and hose -1 in the constructor, so the first poll flags a status
         /// report unless the pump really is in that state.
         /// </summary>
-        private PumpForm.TPumpState[] _lastState = new PumpForm.TPumpState[16];
-        private int[] _lastHose = new int[16];
+        private PumpForm.TPumpState[] _lastState = new PumpForm.TPumpState[MaxPumps];
+        private int[] _lastHose = new int[MaxPumps];
         private const ushort CRC_INICIAL = 0x0000;     //Valor de CRC inicial
         private const ushort CRC_POLY = 0x8408;        //Polinomio CRC  
         private ushort _crc = CRC_INICIAL;            //CRC
