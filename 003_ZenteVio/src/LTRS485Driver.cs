@@ -190,9 +190,9 @@ namespace ZenteVio
 			for (int i=Offset; i<Offset+Width; i++)
 			{
 				l *= 10;
-				l += (uint)(_rxBuff[i]>>4);
+				l += _rxBuff[i]>>4;
 				l *= 10;
-				l += (uint)(_rxBuff[i]&0x0F);
+				l += _rxBuff[i]&0x0F;
 			}
 			double d = l;
 			for (int i=0; i<Decimals; i++)

@@ -87,7 +87,7 @@ namespace ZenteVio
                 if (p.CurLevel == 1) b1 |= 0x20;
                 if (p.CurVolume == 0) b1 |= 0x04;
                 if (p.State == PumpForm.TPumpState.IDLE || p.State == PumpForm.TPumpState.AUTHED ||
-                    p.State == PumpForm.TPumpState.CALLING) b1 |= (byte)0x01;
+                    p.State == PumpForm.TPumpState.CALLING) b1 |= 0x01;
                 AppendByte((byte)(b1+0x3B));
 
                 switch (p.State)
@@ -184,8 +184,8 @@ namespace ZenteVio
             AppendByte((byte)((~_xsum & 0x3F) + '0'));
 
             //end
-            AppendByte((byte)0x0d);
-            AppendByte((byte)0x0a);
+            AppendByte(0x0d);
+            AppendByte(0x0a);
 
             byte[] s = new byte[_txLength];
             for (int i = 0; i < _txLength; i++) s[i] = _txBuff[i];

@@ -239,7 +239,7 @@ namespace ZenteVio
                             {
                                 Price &= 0xFF00;
                                 Price |= _rxBuff[4];
-                                p._hoses[0].SetPrice((double)Price / 1000.0, 1);
+                                p._hoses[0].SetPrice(Price / 1000.0, 1);
                                 TxMsg(2, _rxBuff[3], _rxBuff[4], Unit);
                             }
                             else
@@ -256,7 +256,7 @@ namespace ZenteVio
                                 // whole price.
                                 Price &= 0x00FF;
                                 Price |= (_rxBuff[4] << 8);
-                                p._hoses[0].SetPrice((double)Price / 1000.0, 1);
+                                p._hoses[0].SetPrice(Price / 1000.0, 1);
                                 TxMsg(2, _rxBuff[3], _rxBuff[4], Unit);
                             }
                             else

@@ -194,12 +194,12 @@ namespace ZenteVio
 									if (pf.CurHose >= 0)
 										Append((byte)(pf.CurHose + 1));
 									else 
-										Append((byte)0);
+										Append(0);
 									break;
 								case 0xA2: 
 									pf.ClearDelivery();
 									pf.CancelAuth();
-									Append((byte)0xB0); 
+									Append(0xB0); 
 									break;
 								case 0xA3: 
 									// Price frames carry four BCD digits for each of two levels
@@ -210,7 +210,7 @@ namespace ZenteVio
 										pf._hoses[j].SetPrice(GetNumber(4 + j*8, 4, _owner.PriceDecimals, true), 1);
 										pf._hoses[j].SetPrice(GetNumber(8 + j*8, 4, _owner.PriceDecimals, true), 2);
 									}
-									Append((byte)0xB0); 
+									Append(0xB0); 
 									break;
 								default: 
 									break;
@@ -311,22 +311,22 @@ namespace ZenteVio
 			switch (pf.State)
 			{
 				case PumpForm.TPumpState.IDLE: 
-					Append((byte)0x20); 
+					Append(0x20); 
 					break;
 				case PumpForm.TPumpState.AUTHED: 
-					Append((byte)0x20); 
+					Append(0x20); 
 					break;		
 				case PumpForm.TPumpState.CALLING: 
-					Append((byte)0xA0); 
+					Append(0xA0); 
 					break;
 				case PumpForm.TPumpState.DELIVERY_STARTING: 
-					Append((byte)0x90); 
+					Append(0x90); 
 					break;
 				case PumpForm.TPumpState.DELIVERING: 
-					Append((byte)0x91); 
+					Append(0x91); 
 					break;
 				case PumpForm.TPumpState.DELIVERY_FINISHING: 
-					Append((byte)0x95); 
+					Append(0x95); 
 					break;
 				case PumpForm.TPumpState.DELIVERY_FINISHED: 
 					// Reading a finished delivery clears it and its presets, so the pump reports
@@ -334,10 +334,10 @@ namespace ZenteVio
 					pf.ClearDelivery();
 					pf.ValuePreset = 0;
 					pf.VolumePreset = 0;
-					Append((byte)0x20); 
+					Append(0x20); 
 					break;
 				case PumpForm.TPumpState.TEMP_STOPPED: 
-					Append((byte)0x98); 
+					Append(0x98); 
 					break;
 			}
 		}
