@@ -26,8 +26,7 @@ namespace ZenteVio
         public SafeDriver(MainForm mf) : base(mf) { }
         
         /// <summary>
-        /// Status codes listed for the protocol. The replies below send literal numbers instead,
-        /// and those numbers match these values.
+        /// Status codes listed for the protocol, which the status register's replies send.
         /// </summary>
         private enum EStates : int
         {
@@ -177,7 +176,7 @@ namespace ZenteVio
                                     case PumpForm.TPumpState.IDLE:
                                     case PumpForm.TPumpState.AUTHED:
                                     	TxMsg(1, _rxBuff[3],
-                                              2
+                                              (byte)EStates.READY_STATE
                                               , Unit);
                                         break;
                                     // A call on the nozzle is answered once with 4, and the pump
@@ -185,7 +184,7 @@ namespace ZenteVio
                                     // an authorised or delivering state.
                                     case PumpForm.TPumpState.CALLING:
                                         TxMsg(1, _rxBuff[3],
-                                              4                   //Calling
+                                              (byte)EStates.NOZZLE_OUT_STATE                   //Calling
                                               , Unit);
                                         p.Authorise();
                                         break;
@@ -194,26 +193,26 @@ namespace ZenteVio
                                     case PumpForm.TPumpState.DELIVERY_FINISHING:
                                     case PumpForm.TPumpState.TEMP_STOPPED:
                                         TxMsg(1, _rxBuff[3],
-                                              0x03    //Fueling (0x03)
+                                              (byte)EStates.FILLING_STATE    //Fueling (0x03)
                                               , Unit);
                                         break;
                                     // A sale that has finished stays at 5 until a write to
                                     // AUTH_REG clears it.
                                     case PumpForm.TPumpState.DELIVERY_FINISHED:
                                         TxMsg(1, _rxBuff[3],
-                                              0x05    //Stacking (Paid)
+                                              (byte)EStates.END_FILL_STATE    //Stacking (Paid)
                                               , Unit);
                                         break;
                                     case PumpForm.TPumpState.ERROR:
                                         TxMsg(1, _rxBuff[3],
-                                              1       //EZ5xx Error
+                                              (byte)EStates.ERROR_STATE       //EZ5xx Error
                                               , Unit);
                                         break;
                                 }
                             }
                             else
                                 TxMsg(1, _rxBuff[3],
-                                      1             //EZ5xx Error
+                                      (byte)EStates.ERROR_STATE             //EZ5xx Error
                                       , Unit);
                             break;
 
