@@ -91,8 +91,7 @@ namespace ZenteVio
 			{
 				try
 				{
-					double temp = double.Parse(Value, _owner.mf._ci.NumberFormat);
-					VolumeETot = temp;
+					VolumeETot = double.Parse(Value, _owner.mf._ci.NumberFormat);
 				}
 				catch {}
 			}
@@ -101,8 +100,7 @@ namespace ZenteVio
 			{
 				try
 				{
-					double temp = double.Parse(Value, _owner.mf._ci.NumberFormat);
-					SetValueETot(temp, 1);
+					SetValueETot(double.Parse(Value, _owner.mf._ci.NumberFormat), 1);
 				}
 				catch {}
 			}
@@ -111,8 +109,7 @@ namespace ZenteVio
 			{
 				try
 				{
-					double temp = double.Parse(Value, _owner.mf._ci.NumberFormat);
-					SetValueETot(temp, 2);
+					SetValueETot(double.Parse(Value, _owner.mf._ci.NumberFormat), 2);
 				}
 				catch {}
 			}
@@ -121,10 +118,9 @@ namespace ZenteVio
 			{
 				try
 				{
-					double temp = double.Parse(Value, _owner.mf._ci.NumberFormat);
 					// Goes through SetPrice rather than the array so a nonzero saved price also
 					// enables the hose checkbox.
-					SetPrice(temp, 1);
+					SetPrice(double.Parse(Value, _owner.mf._ci.NumberFormat), 1);
 				}
 				catch {}
 			}
@@ -133,8 +129,7 @@ namespace ZenteVio
 			{
 				try
 				{
-					double temp = double.Parse(Value, _owner.mf._ci.NumberFormat);
-					SetPrice(temp, 2);
+					SetPrice(double.Parse(Value, _owner.mf._ci.NumberFormat), 2);
 				}
 				catch {}
 			}

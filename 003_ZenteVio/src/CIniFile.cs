@@ -75,8 +75,7 @@ namespace ZenteVio
 		public int PutValue(string Key, string s)
 		{
 			_key = Key;
-			int n = WritePrivateProfileStringW(_section, _key, s, _fileName);
-			return n;
+			return WritePrivateProfileStringW(_section, _key, s, _fileName);
 		}
 	}
 }

@@ -88,8 +88,7 @@ namespace ZenteVio
 
                         case 0xB2: // set fuel grade price
                             InitialiseTxMsg(3);
-                            double Price = GetCurrency(2, 2, 2);
-                            pf._hoses[0].SetPrice(Price, 1);
+                            pf._hoses[0].SetPrice(GetCurrency(2, 2, 2), 1);
                             AppendByte(0x59);
                             AppendByte(0xB2);
                             break;

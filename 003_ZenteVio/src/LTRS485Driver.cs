@@ -71,8 +71,7 @@ namespace ZenteVio
 							break;
 						case 0xB2: 
 							InitialiseTxMsg(3);
-							double dPrice = GetCurrency(3, 2, 2);
-							pf._hoses[0].SetPrice(dPrice, 1);
+							pf._hoses[0].SetPrice(GetCurrency(3, 2, 2), 1);
 							AppendByte(0x59); // 'Response' check byte, as per ACC
 							AppendByte(0xB2); 
 							break;
