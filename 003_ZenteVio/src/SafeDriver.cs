@@ -221,12 +221,12 @@ namespace ZenteVio
                             // values up to 655.35 can be sent. Example: 12.34 gives 1234 = 0x04D2,
                             // so the LSB is 0xD2 and the MSB is 0x04. It uses the live figure
                             // while a hose is in use and the last sale's figure when none is.
-                            int Amount = (int)((p.CurHose >= 0 ? p.CurVolume : p.DelVolume) * 100.0);
-                            TxMsg(1, _rxBuff[3], (byte)Amount, Unit);
+                            int Volume = (int)((p.CurHose >= 0 ? p.CurVolume : p.DelVolume) * 100.0);
+                            TxMsg(1, _rxBuff[3], (byte)Volume, Unit);
                             break;
                         case ERegisters.VOLUME_MSB_REG:
-                            Amount = (int)((p.CurHose >= 0 ? p.CurVolume : p.DelVolume) * 100.0);
-                            TxMsg(1, _rxBuff[3], (byte)(Amount >> 8), Unit);
+                            Volume = (int)((p.CurHose >= 0 ? p.CurVolume : p.DelVolume) * 100.0);
+                            TxMsg(1, _rxBuff[3], (byte)(Volume >> 8), Unit);
                             break;
                         case ERegisters.PRICE_LSB_REG:
                             // The price is held in thousandths as a 16-bit value and is always
@@ -306,20 +306,20 @@ namespace ZenteVio
                             TxMsg(1, _rxBuff[3], (byte)(Value >> 24), Unit);
                             break;
                         case ERegisters.VOLUME_ETOT_LSB_REG:
-                            Amount = (int)(p._hoses[0].VolumeETot * 100.0);
-                            TxMsg(1, _rxBuff[3], (byte)Amount, Unit);
+                            Volume = (int)(p._hoses[0].VolumeETot * 100.0);
+                            TxMsg(1, _rxBuff[3], (byte)Volume, Unit);
                             break;
                         case ERegisters.VOLUME_ETOT_MSB1_REG:
-                            Amount = (int)(p._hoses[0].VolumeETot * 100.0);
-                            TxMsg(1, _rxBuff[3], (byte)(Amount >> 8), Unit);
+                            Volume = (int)(p._hoses[0].VolumeETot * 100.0);
+                            TxMsg(1, _rxBuff[3], (byte)(Volume >> 8), Unit);
                             break;
                         case ERegisters.VOLUME_ETOT_MSB2_REG:
-                            Amount = (int)(p._hoses[0].VolumeETot * 100.0);
-                            TxMsg(1, _rxBuff[3], (byte)(Amount >> 16), Unit);
+                            Volume = (int)(p._hoses[0].VolumeETot * 100.0);
+                            TxMsg(1, _rxBuff[3], (byte)(Volume >> 16), Unit);
                             break;
                         case ERegisters.VOLUME_ETOT_MSB3_REG:
-                            Amount = (int)(p._hoses[0].VolumeETot * 100.0);
-                            TxMsg(1, _rxBuff[3], (byte)(Amount >> 24), Unit);
+                            Volume = (int)(p._hoses[0].VolumeETot * 100.0);
+                            TxMsg(1, _rxBuff[3], (byte)(Volume >> 24), Unit);
                             break;
 
 
