@@ -26,8 +26,7 @@ namespace ZenteVio
         public SafeDriver(MainForm mf) : base(mf) { }
         
         /// <summary>
-        /// Status codes listed for the protocol. The replies below send literal numbers instead,
-        /// and those numbers match these values.
+        /// Status codes listed for the protocol, which the status register's replies send.
         /// </summary>
         private enum EStates : int
         {
@@ -177,7 +176,7 @@ namespace ZenteVio
                                     case PumpForm.TPumpState.IDLE:
                                     case PumpForm.TPumpState.AUTHED:
                                     	TxMsg(1, _rxBuff[3],
-                                              2
+                                              (byte)EStates.READY_STATE
                                               , Unit);
                                         break;
                                     // A call on the nozzle is answered once with 4, and the pump
@@ -185,7 +184,7 @@ namespace ZenteVio
                                     // an authorised or delivering state.
                                     case PumpForm.TPumpState.CALLING:
                                         TxMsg(1, _rxBuff[3],
-                                              4                   //Calling
+                                              (byte)EStates.NOZZLE_OUT_STATE                   //Calling
                                               , Unit);
                                         p.Authorise();
                                         break;
@@ -194,26 +193,26 @@ namespace ZenteVio
                                     case PumpForm.TPumpState.DELIVERY_FINISHING:
                                     case PumpForm.TPumpState.TEMP_STOPPED:
                                         TxMsg(1, _rxBuff[3],
-                                              0x03    //Fueling (0x03)
+                                              (byte)EStates.FILLING_STATE    //Fueling (0x03)
                                               , Unit);
                                         break;
                                     // A sale that has finished stays at 5 until a write to
                                     // AUTH_REG clears it.
                                     case PumpForm.TPumpState.DELIVERY_FINISHED:
                                         TxMsg(1, _rxBuff[3],
-                                              0x05    //Stacking (Paid)
+                                              (byte)EStates.END_FILL_STATE    //Stacking (Paid)
                                               , Unit);
                                         break;
                                     case PumpForm.TPumpState.ERROR:
                                         TxMsg(1, _rxBuff[3],
-                                              1       //EZ5xx Error
+                                              (byte)EStates.ERROR_STATE       //EZ5xx Error
                                               , Unit);
                                         break;
                                 }
                             }
                             else
                                 TxMsg(1, _rxBuff[3],
-                                      1             //EZ5xx Error
+                                      (byte)EStates.ERROR_STATE             //EZ5xx Error
                                       , Unit);
                             break;
 
@@ -222,12 +221,12 @@ namespace ZenteVio
                             // values up to 655.35 can be sent. Example: 12.34 gives 1234 = 0x04D2,
                             // so the LSB is 0xD2 and the MSB is 0x04. It uses the live figure
                             // while a hose is in use and the last sale's figure when none is.
-                            int Amount = (int)((p.CurHose >= 0 ? p.CurVolume : p.DelVolume) * 100.0);
-                            TxMsg(1, _rxBuff[3], (byte)Amount, Unit);
+                            int Volume = (int)((p.CurHose >= 0 ? p.CurVolume : p.DelVolume) * 100.0);
+                            TxMsg(1, _rxBuff[3], (byte)Volume, Unit);
                             break;
                         case ERegisters.VOLUME_MSB_REG:
-                            Amount = (int)((p.CurHose >= 0 ? p.CurVolume : p.DelVolume) * 100.0);
-                            TxMsg(1, _rxBuff[3], (byte)(Amount >> 8), Unit);
+                            Volume = (int)((p.CurHose >= 0 ? p.CurVolume : p.DelVolume) * 100.0);
+                            TxMsg(1, _rxBuff[3], (byte)(Volume >> 8), Unit);
                             break;
                         case ERegisters.PRICE_LSB_REG:
                             // The price is held in thousandths as a 16-bit value and is always
@@ -239,7 +238,7 @@ namespace ZenteVio
                             {
                                 Price &= 0xFF00;
                                 Price |= _rxBuff[4];
-                                p._hoses[0].SetPrice((double)Price / 1000.0, 1);
+                                p._hoses[0].SetPrice(Price / 1000.0, 1);
                                 TxMsg(2, _rxBuff[3], _rxBuff[4], Unit);
                             }
                             else
@@ -256,7 +255,7 @@ namespace ZenteVio
                                 // whole price.
                                 Price &= 0x00FF;
                                 Price |= (_rxBuff[4] << 8);
-                                p._hoses[0].SetPrice((double)Price / 1000.0, 1);
+                                p._hoses[0].SetPrice(Price / 1000.0, 1);
                                 TxMsg(2, _rxBuff[3], _rxBuff[4], Unit);
                             }
                             else
@@ -307,20 +306,20 @@ namespace ZenteVio
                             TxMsg(1, _rxBuff[3], (byte)(Value >> 24), Unit);
                             break;
                         case ERegisters.VOLUME_ETOT_LSB_REG:
-                            Amount = (int)(p._hoses[0].VolumeETot * 100.0);
-                            TxMsg(1, _rxBuff[3], (byte)Amount, Unit);
+                            Volume = (int)(p._hoses[0].VolumeETot * 100.0);
+                            TxMsg(1, _rxBuff[3], (byte)Volume, Unit);
                             break;
                         case ERegisters.VOLUME_ETOT_MSB1_REG:
-                            Amount = (int)(p._hoses[0].VolumeETot * 100.0);
-                            TxMsg(1, _rxBuff[3], (byte)(Amount >> 8), Unit);
+                            Volume = (int)(p._hoses[0].VolumeETot * 100.0);
+                            TxMsg(1, _rxBuff[3], (byte)(Volume >> 8), Unit);
                             break;
                         case ERegisters.VOLUME_ETOT_MSB2_REG:
-                            Amount = (int)(p._hoses[0].VolumeETot * 100.0);
-                            TxMsg(1, _rxBuff[3], (byte)(Amount >> 16), Unit);
+                            Volume = (int)(p._hoses[0].VolumeETot * 100.0);
+                            TxMsg(1, _rxBuff[3], (byte)(Volume >> 16), Unit);
                             break;
                         case ERegisters.VOLUME_ETOT_MSB3_REG:
-                            Amount = (int)(p._hoses[0].VolumeETot * 100.0);
-                            TxMsg(1, _rxBuff[3], (byte)(Amount >> 24), Unit);
+                            Volume = (int)(p._hoses[0].VolumeETot * 100.0);
+                            TxMsg(1, _rxBuff[3], (byte)(Volume >> 24), Unit);
                             break;
 
 
