@@ -113,7 +113,7 @@ namespace EZConfig
 			foreach (DataRow row in _ZigBeeTable.Rows)
 			{
 				EZBDeviceType type = (EZBDeviceType)(short)row["DeviceType"];
-				if (((int)type >= 5 && (int)type <= 9) || ((int)type >= 20 && (int)type <= 24))
+				if ((type >= EZBDeviceType.EZREMOTE_WIRELESS_ZBDEVICE && type <= EZBDeviceType.EZREMOTE_SLOT4_ZBDEVICE) || (type >= EZBDeviceType.EZEMB_WIRELESS_ZBDEVICE && type <= EZBDeviceType.EZEMB_SLOT4_ZBDEVICE))
 				{
 					ctrl_Combo.AddItem((int)row["ID"], (string)row["Name"]);
 				}

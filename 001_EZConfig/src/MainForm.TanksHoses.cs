@@ -422,7 +422,7 @@ namespace EZConfig
 			{
 				// ZigBee devices with a DeviceType from 15 to 19 are offered as EZIBr choices next
 				// to slots 1 to 4.
-				if (((short)(row["DeviceType"])) >= 15 && ((short)(row["DeviceType"])) <= 19)
+				if (((short)(row["DeviceType"])) >= (int)EZBDeviceType.EZIBR_WIRELESS_ZBDEVICE && ((short)(row["DeviceType"])) <= (int)EZBDeviceType.EZIBR_SLOT4_ZBDEVICE)
 				{
 					_tanksSlotLB.AddItem((int)row["ID"], (string)row["Name"]);
 				}
