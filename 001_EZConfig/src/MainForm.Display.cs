@@ -227,10 +227,10 @@ namespace EZConfig
 			ctrl_Combo = new DataGridComboBoxColumn();
 
 			int	pTypesCount = 0;
-			string[]	pTypesNames = new string[SINK_ZB_STATUS_EVENT];					   
-			int[]	   pTypesIDs   = new int[SINK_ZB_STATUS_EVENT];					   
+			string[]	pTypesNames = new string[128];					   
+			int[]	   pTypesIDs   = new int[128];					   
  
-			for (int pumpID = 1; pumpID < SINK_ZB_STATUS_EVENT; pumpID++)
+			for (int pumpID = 1; pumpID < 128; pumpID++)
 			{
 				string	sectName = "PumpType" + pumpID.ToString("000");
 				DriverIni.GoToSection(sectName);

@@ -905,14 +905,14 @@ namespace EZConfig
 			// Build sorted list of grade types
 			//
 			int count = 0;
-			// Grade types come from the GradeType sections of the ini file, and
-			// SINK_ZB_STATUS_EVENT sets how many sections are read.
-			string[] Names = new string[SINK_ZB_STATUS_EVENT];
-			int[] Values = new int[SINK_ZB_STATUS_EVENT];
+			// Grade types come from the GradeType sections of the ini file, GradeType00 to
+			// GradeType127.
+			string[] Names = new string[128];
+			int[] Values = new int[128];
 			// Insertion sort by name, ignoring case, with Values moved in step so each name keeps
 			// its own type index. Sections with no Name are skipped, so the list can be shorter
 			// than the arrays.
-			for (int i = 0; i < SINK_ZB_STATUS_EVENT; ++i)
+			for (int i = 0; i < 128; ++i)
 			{
 				// Section names use two digits, as in "GradeType00" and "GradeType07".
 				string Type = "GradeType" + i.ToString("00");

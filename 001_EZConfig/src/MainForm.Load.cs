@@ -125,7 +125,7 @@ namespace EZConfig
 		/// </summary>
 		private bool LoadPumps()
 		{
-			for (int pumpType = 1; pumpType < SINK_ZB_STATUS_EVENT; pumpType++)
+			for (int pumpType = 1; pumpType < 128; pumpType++)
 			{
 				DriverIni.GoToSection("PumpType" + pumpType.ToString("000"));
 				Int16.TryParse(DriverIni.GetValue("ProtocolType"), out _pumpType2ProtocolType[pumpType]);
