@@ -590,8 +590,8 @@ namespace EZConfig
 				}
 				if (((DataView)Grid.DataSource).Table.TableName == "Pumps")
 				{
-					short nozzleCount = (short)Grid[Grid.CurrentRowIndex, _priceLevels < 2 ? 8 : 10];
-					SelectHosesGrid((int)Grid[Grid.CurrentRowIndex, 0], nozzleCount);
+					short priceFormat = (short)Grid[Grid.CurrentRowIndex, _priceLevels < 2 ? 8 : 10];
+					SelectHosesGrid((int)Grid[Grid.CurrentRowIndex, 0], priceFormat);
 					return;
 				}
 				if (((DataView)Grid.DataSource).Table.TableName == "Hoses")

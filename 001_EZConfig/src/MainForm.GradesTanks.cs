@@ -390,14 +390,14 @@ namespace EZConfig
         private bool DeleteGradePrice(int GradeID, bool Confirm)
         {
             // The search starts at 1, so with levels 1, 2 and 3 it settles on 3.
-            short MinLevel = 1;
+            short MaxLevel = 1;
             foreach (DataRow rw in _gradePricesTable.Rows)
             {
                 if ((int)rw["ID"] != GradeID)
                     continue;
 
-                if ((short)rw["Level"] > MinLevel)
-                    MinLevel = (short)rw["Level"];
+                if ((short)rw["Level"] > MaxLevel)
+                    MaxLevel = (short)rw["Level"];
             }
 
             foreach (DataRow rw in _gradePricesTable.Rows)
@@ -405,13 +405,13 @@ namespace EZConfig
                 if ((int)rw["ID"] != GradeID)
                     continue;
 
-                if ((short)rw["Level"] != MinLevel)
+                if ((short)rw["Level"] != MaxLevel)
                     continue;
 
                 if (Confirm)
                 {
                     if (MessageBox.Show(this, GetString(StrID.DeletePrice_STR) +
-                        MinLevel.ToString() + " ?", _EZConfigStr, MessageBoxButtons.YesNo,
+                        MaxLevel.ToString() + " ?", _EZConfigStr, MessageBoxButtons.YesNo,
                         MessageBoxIcon.Question) != DialogResult.Yes)
                     {
                         break;
@@ -1011,17 +1011,17 @@ namespace EZConfig
                     e.Row["ProbeNo"] = e.Row["Number"];
                     e.Row["ProbeType"] = (int)(HasMVC ? EZClientLib.ProbeType.MAGNETOSTRICTIVE : EZClientLib.ProbeType.GENERIC);
                     e.Row["ProbeSerialNo"] = 0;
-                    int FreeSlots = 0;
-                    int SlotsUsed = 0;
-                    int TotalSlots = 0;
+                    int ZigBeeCount = 0;
+                    int PumpCount = 0;
+                    int ProbeSensorCount = 0;
 
                     int Slot;
                     // The slot chosen is the first one, from 1 to 4, where SlotCount reports no
-                    // free and no used slots. If none qualifies, the loop leaves Slot at 5.
+                    // ZigBee device and no pump. If none qualifies, the loop leaves Slot at 5.
                     for (Slot = 1; Slot <= 4; ++Slot)
                     {
-                        SlotCount(PortNumber, Slot, ref FreeSlots, ref SlotsUsed, ref TotalSlots);
-                        if (FreeSlots == 0 && SlotsUsed == 0)
+                        SlotCount(PortNumber, Slot, ref ZigBeeCount, ref PumpCount, ref ProbeSensorCount);
+                        if (ZigBeeCount == 0 && PumpCount == 0)
                             break;
                     }
                     e.Row["SlotZBID"] = Slot;

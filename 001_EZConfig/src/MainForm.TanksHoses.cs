@@ -136,21 +136,20 @@ namespace EZConfig
 			}
 			else if (e.Column.ColumnName == "SlotZBID")
 			{
-				int	numSlot1Used = 0;
-				int	numSlot2234Used = 0;
-				int	numEzIBrUsed = 0;
+				int	zigBeeCount = 0;
+				int	pumpCount = 0;
+				int	probeSensorCount = 0;
 
 				// There is no try/catch here, unlike the other columns, so a value that cannot be
 				// converted to an integer throws out of the handler.
 				int	slotZB = Convert.ToInt32(e.ProposedValue);
-				// The gauge port ID is passed to SlotCount as the probe type argument.
-				int	probeType = (int)e.Row["TankPortID"];
+				int	portID = (int)e.Row["TankPortID"];
 
 				//Check slot use
-				SlotCount(probeType, slotZB, ref numSlot1Used, ref numSlot2234Used, ref numEzIBrUsed);
-				// EZIBr use is counted but not checked here, so only the physical slots 1 to 4
-				// block a second tank from taking the same slot.
-				if ((numSlot2234Used > 0) || (numSlot1Used > 0))
+				SlotCount(portID, slotZB, ref zigBeeCount, ref pumpCount, ref probeSensorCount);
+				// Tanks and sensors on the slot are counted but not checked here, so only ZigBee
+				// devices and pumps on it keep a tank from taking the slot.
+				if ((pumpCount > 0) || (zigBeeCount > 0))
 				{
 					error = GetString(StrID.SlotInUse_ERR);
 				}
