@@ -404,7 +404,7 @@ public partial class MainForm : System.Windows.Forms.Form
     this.EZServerReloadBN.TabIndex = 10;
     this.EZServerReloadBN.Text = "Reload";
     this.EZServerReloadBN.UseVisualStyleBackColor = true;
-    this.EZServerReloadBN.Click += new System.EventHandler(this.EZServerRelaodBN_Click);
+    this.EZServerReloadBN.Click += new System.EventHandler(this.EZServerReloadBN_Click);
     // 
     // EZServerSubnetMaskTB
     // 

@@ -262,7 +262,7 @@ namespace EZConfig
 					else if (SetupButton.Enabled)
 					{
 						SetupButton.Pushed = true;
-						SelectIPAdddressSetup();
+						SelectIPAddressSetup();
 					}
 					else
 					{
@@ -300,7 +300,7 @@ namespace EZConfig
 			SetupButton.Enabled = false;			
 		}
 
-		private void SelectIPAdddressSetup ()
+		private void SelectIPAddressSetup ()
 		{
 			ShowTabs();
 			SetupIPAddressTab() ;
@@ -529,7 +529,7 @@ namespace EZConfig
 			SetupIPAddressTab();
 		}
 
-		private void EZServerRelaodBN_Click(object sender, System.EventArgs e)
+		private void EZServerReloadBN_Click(object sender, System.EventArgs e)
 		{
 			LoadEZForecourtIPConfig();
 		}
@@ -737,7 +737,7 @@ namespace EZConfig
 				GoodResult(EZClient.WDReset());
 				EZClient.ClientLogoff();
 				_loggedOn = false;
-				SelectIPAdddressSetup();
+				SelectIPAddressSetup();
 			}
 
 		}

@@ -710,7 +710,7 @@ namespace EZConfig
 			}
 			else
 			{
-				return GoodResult(EZClient.SetHosePropertiesEx3((int)dr["ID"], (int)dr["Number"], (int)dr["HosePumpID"], (int)dr["HoseTankID"], (int)dr["PhysicalNumber"], (double)dr["MtrTheoValue"], (double)dr["MtrTheoVolume"], (double)dr["MtrElecValue"], (double)dr["MtrElecVolume"], (short)dr["UVEANtenna"], (double)dr["Price1"], (double)dr["Price2"], (double)dr["Price3"], (double)dr["Price4"], (short)dr["Enabled"]));
+				return GoodResult(EZClient.SetHosePropertiesEx3((int)dr["ID"], (int)dr["Number"], (int)dr["HosePumpID"], (int)dr["HoseTankID"], (int)dr["PhysicalNumber"], (double)dr["MtrTheoValue"], (double)dr["MtrTheoVolume"], (double)dr["MtrElecValue"], (double)dr["MtrElecVolume"], (short)dr["UVEAntenna"], (double)dr["Price1"], (double)dr["Price2"], (double)dr["Price3"], (double)dr["Price4"], (short)dr["Enabled"]));
 			}
 		}
 
