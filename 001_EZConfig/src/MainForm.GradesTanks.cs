@@ -312,7 +312,7 @@ namespace EZConfig
             //
             tableStyle.AllowSorting = false;
             Grid.TableStyles.Clear();
-            Grid.TableStyles.Add((DataGridTableStyle)tableStyle);
+            Grid.TableStyles.Add(tableStyle);
 
             ShowTabs();
             SetButtonsEnabled();
@@ -367,7 +367,7 @@ namespace EZConfig
                     double val = -1;
                     try
                     {
-                        val = (double)Convert.ToDouble(e.ProposedValue);
+                        val = Convert.ToDouble(e.ProposedValue);
                     }
                     catch (System.Exception)
                     {
@@ -613,7 +613,7 @@ namespace EZConfig
                         {
                             // A value that cannot be converted leaves -1, which then fails the
                             // positive-number test.
-                            Number = (int)Convert.ToInt32(e.ProposedValue);
+                            Number = Convert.ToInt32(e.ProposedValue);
                         }
                         catch (System.Exception)
                         {
@@ -747,7 +747,7 @@ namespace EZConfig
             int GradeID = (int)rw["ID"];
             // The grade is added locally only after the controller accepts it. The flag stops
             // RowChanged from saving it twice.
-            if (SaveGrade((DataRow)rw))
+            if (SaveGrade(rw))
             {
                 AddRow(_gradesTable, rw);
                 //
@@ -1077,11 +1077,11 @@ namespace EZConfig
 			_tanksTable.Columns["Number"].DefaultValue = TankNumber;
 			_tanksTable.Columns["Name"].DefaultValue = GetString(StrID.DefTankName_STR) + TankNumber.ToString();
 			// A new tank takes the first grade in the table, or -1 when there are no grades.
-			_tanksTable.Columns["TankGradeID"].DefaultValue = ((int)_gradesTable.Rows.Count > 0
+			_tanksTable.Columns["TankGradeID"].DefaultValue = (_gradesTable.Rows.Count > 0
 								?(int)_gradesTable.Rows[0]["ID"]:-1);
 			_tanksTable.Columns["TankType"].DefaultValue = (short)EZClientLib.TankType.UNKNOWN;
 			_tanksTable.Columns["Capacity"].DefaultValue = (double)15500;
-			_tanksTable.Columns["Diameter"].DefaultValue = (double)2.54;
+			_tanksTable.Columns["Diameter"].DefaultValue = 2.54;
 
 			_tanksTable.Columns["TheoVolume"].DefaultValue = (double)0;
 			_tanksTable.Columns["GaugeVolume"].DefaultValue = (double)0;

@@ -310,7 +310,7 @@ namespace EZConfig
 
 		private void SelectCardClientRow(int RowNum)
 		{
-			int count = (int) Grid.BindingContext[Grid.DataSource].Count ;
+			int count = Grid.BindingContext[Grid.DataSource].Count ;
 
 			if (count <= 0) return;
 
@@ -379,7 +379,7 @@ namespace EZConfig
 
 		private void SelectTankRow(int RowNum)
 		{
-			int count = (int) Grid.BindingContext[Grid.DataSource].Count ;
+			int count = Grid.BindingContext[Grid.DataSource].Count ;
 
 			if (_currentTankRow == RowNum || count <= 0) return;
 
@@ -423,7 +423,7 @@ namespace EZConfig
 
 		private void SelectSetupRow (int RowNum)
 		{
-			int count = (int) Grid.BindingContext[Grid.DataSource].Count ;
+			int count = Grid.BindingContext[Grid.DataSource].Count ;
 
 			if (count <= 0) return;
 
@@ -437,7 +437,7 @@ namespace EZConfig
 
 		private void SelectSensorRow(int RowNum)
 		{
-			int count = (int) Grid.BindingContext[Grid.DataSource].Count ;
+			int count = Grid.BindingContext[Grid.DataSource].Count ;
 
 			if (_currentSensorRow == RowNum || count <= 0) return;
 

@@ -102,16 +102,16 @@ namespace EZConfig
 						// example, LEDSign_Pump_3 gives slot 3. A ZigBee device in the proposed
 						// slot makes it unavailable. Other device types keep iSlot at -1 and never
 						// match.
-						if((int)eType >= (int)EZBDeviceType.LEDSign_Pump_1 && (int)eType <= (int)EZBDeviceType.LEDSign_Pump_4) {
+						if(eType >= EZBDeviceType.LEDSign_Pump_1 && eType <= EZBDeviceType.LEDSign_Pump_4) {
 							iSlot = (int)eType - (int)EZBDeviceType.LEDSign_Pump_1 + 1;
 						}
-						else if((int)eType >= (int)EZBDeviceType.Indoor_Pump_1 && (int)eType <= (int)EZBDeviceType.Indoor_Pump_4) {
+						else if(eType >= EZBDeviceType.Indoor_Pump_1 && eType <= EZBDeviceType.Indoor_Pump_4) {
 							iSlot = (int)eType - (int)EZBDeviceType.Indoor_Pump_1 + 1;
 						}
-						else if((int)eType >= (int)EZBDeviceType.Pump_Status_1 && (int)eType <= (int)EZBDeviceType.Pump_Status_4) {
+						else if(eType >= EZBDeviceType.Pump_Status_1 && eType <= EZBDeviceType.Pump_Status_4) {
 							iSlot = (int)eType - (int)EZBDeviceType.Pump_Status_1 + 1;
 						}
-						else if((int)eType >= (int)EZBDeviceType.POS_Pump_1 && (int)eType <= (int)EZBDeviceType.POS_Pump_4) {
+						else if(eType >= EZBDeviceType.POS_Pump_1 && eType <= EZBDeviceType.POS_Pump_4) {
 							iSlot = (int)eType - (int)EZBDeviceType.POS_Pump_1 + 1;
 						}
 						if(iSlot == iSlotID) {
@@ -199,7 +199,7 @@ namespace EZConfig
 							short iProtType;
 							if(iID != (int)dr["ID"] && iSlotZBID == (int)dr["SlotZBID"] && iPumpPortID == (int)dr["PumpPortID"]) {
 								iRBCount++;
-								iProtType = _pumpType2ProtocolType[(int)(short)dr["PumpType"]];
+								iProtType = _pumpType2ProtocolType[(short)dr["PumpType"]];
 								if(iProtType == 12) {
 									iIBMCount++;
 								}
@@ -258,16 +258,16 @@ namespace EZConfig
 				}
 				foreach(DataRow dr in _ZigBeeTable.Rows) {
 					EZBDeviceType eType = (EZBDeviceType)(short)dr["DeviceType"];
-					if((int)eType >= (int)EZBDeviceType.LEDSign_Pump_1 && (int)eType <= (int)EZBDeviceType.LEDSign_Pump_4) {
+					if(eType >= EZBDeviceType.LEDSign_Pump_1 && eType <= EZBDeviceType.LEDSign_Pump_4) {
 						bSlotConfig[(int)eType - (int)EZBDeviceType.LEDSign_Pump_1] = true;
 					}
-					else if((int)eType >= (int)EZBDeviceType.Indoor_Pump_1 && (int)eType <= (int)EZBDeviceType.Indoor_Pump_4) {
+					else if(eType >= EZBDeviceType.Indoor_Pump_1 && eType <= EZBDeviceType.Indoor_Pump_4) {
 						bSlotConfig[(int)eType - (int)EZBDeviceType.Indoor_Pump_1] = true;
 					}
-					else if((int)eType >= (int)EZBDeviceType.Pump_Status_1 && (int)eType <= (int)EZBDeviceType.Pump_Status_4) {
+					else if(eType >= EZBDeviceType.Pump_Status_1 && eType <= EZBDeviceType.Pump_Status_4) {
 						bSlotConfig[(int)eType - (int)EZBDeviceType.Pump_Status_1] = true;
 					}
-					else if((int)eType >= (int)EZBDeviceType.POS_Pump_1 && (int)eType <= (int)EZBDeviceType.POS_Pump_4) {
+					else if(eType >= EZBDeviceType.POS_Pump_1 && eType <= EZBDeviceType.POS_Pump_4) {
 						bSlotConfig[(int)eType - (int)EZBDeviceType.POS_Pump_1] = true;
 					}
 				}
