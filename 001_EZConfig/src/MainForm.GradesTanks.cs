@@ -158,7 +158,7 @@ namespace EZConfig
             EZServerDNSTB.ValidatingType = typeof(System.Net.IPAddress);
             EZServerGatewayTB.ValidatingType = typeof(System.Net.IPAddress);
 
-            CINIFile EZClientIni = new CINIFile(@"\EZForecourt\EZClient.ini");
+            CINIFile EZClientIni = new CINIFile(EZClientININame);
             EZClientIni.GoToSection("Server");
 
             // The name is upper-cased and trimmed before the comparisons below, so "<local>" and

@@ -208,7 +208,7 @@ namespace EZConfig
 		{
 			if (!_loggedOn)
 			{
-				CINIFile ini = new CINIFile("\\EZForecourt\\EZClient.ini");
+				CINIFile ini = new CINIFile(EZClientININame);
 				ini.GoToSection("Server");
 				ServerName = (ini.GetValue("name")).ToUpper().Trim();
 
