@@ -9,7 +9,7 @@ namespace EZConfig
 		private GroupBox COM1OptionsGroupBox;
 		private GroupBox COM2OptionsGroupBox;
 		private ComboBox ForceSpeedComboBox;
-		private ComboBox NumberStopBITsComboBox;
+		private ComboBox NumberStopBitsComboBox;
 		private ComboValidator NumberStopBitsComboValidator;
 
 		public ProtocolForm()
@@ -24,10 +24,10 @@ namespace EZConfig
 			COM1OptionsGroupBox = new GroupBox();
 			COM2OptionsGroupBox = new GroupBox();
 			ForceSpeedComboBox = new ComboBox();
-			NumberStopBITsComboBox = new ComboBox();
+			NumberStopBitsComboBox = new ComboBox();
 			NumberStopBitsComboValidator = new ComboValidator();
 			COM1OptionsGroupBox.Controls.Add(ForceSpeedComboBox);
-			COM2OptionsGroupBox.Controls.Add(NumberStopBITsComboBox);
+			COM2OptionsGroupBox.Controls.Add(NumberStopBitsComboBox);
 			COM2OptionsGroupBox.Controls.Add(NumberStopBitsComboValidator);
 			Controls.AddRange(new Control[] { EZConfigCOM1RadioButton, EZConfigCOM2RadioButton, COM1OptionsGroupBox, COM2OptionsGroupBox });
 		}

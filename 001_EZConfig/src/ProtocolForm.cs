@@ -53,10 +53,10 @@ namespace EZConfig
 			}
 
 		}
-		private void BaudRateComboBox_SelectedIndexChanged(object sender, System.EventArgs e)
+		private void NumberStopBitsComboBox_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			// Index 1 shows the one-stop-bit text; any other index shows the other text.
-			this.NumberStopBitsComboValidator.SetText(this.GetString(this.NumberStopBITsComboBox.SelectedIndex==1?StrID.Stop1_STR:StrID.Stop2s_STR));
+			this.NumberStopBitsComboValidator.SetText(this.GetString(this.NumberStopBitsComboBox.SelectedIndex==1?StrID.Stop1_STR:StrID.Stop2s_STR));
 		}
 		#endregion
 
