@@ -37,8 +37,7 @@ namespace EZConfig
 			{
 				// Parsing as a byte tidies the text, e.g. "007" becomes "7"; input that isn't a
 				// number from 0 to 255 resets to "0".
-				byte betemp = Byte.Parse(this.unitAddrTB.Text);
-				this.unitAddrTB.Text = betemp.ToString();
+				this.unitAddrTB.Text = Byte.Parse(this.unitAddrTB.Text).ToString();
 			}
 			catch (Exception )
 			{
