@@ -95,7 +95,7 @@ namespace EZConfig
 			ctrl_Combo = new DataGridComboBoxColumn();
 			foreach (DataRow row in _portsTable.Rows)
 			{
-				if (row["Name"].ToString().ToUpper().StartsWith("USB") && (int)row["ProtocolID"] > 1)
+				if (row["Name"].ToString().ToUpper().StartsWith("USB") && (int)row["ProtocolID"] > (int)EZConfigLib.XProtocol.PROTOCOL_AC_DEVICE)
 					ctrl_Combo.AddItem((int)row["ID"], row["Name"].ToString());
 			}
 

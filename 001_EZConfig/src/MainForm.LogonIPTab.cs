@@ -27,7 +27,7 @@ namespace EZConfig
 			bool usbPortFound = false;
 			foreach (DataRow row in _portsTable.Rows)
 			{
-				if ((int)row["ProtocolID"] > 1)
+				if ((int)row["ProtocolID"] > (int)EZConfigLib.XProtocol.PROTOCOL_AC_DEVICE)
 				{
 					if (((string)row["Name"]).ToUpper().StartsWith("USB"))
 					{
