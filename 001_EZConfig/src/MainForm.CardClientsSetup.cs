@@ -546,7 +546,7 @@ namespace EZConfig
          cbc.AddItem(4, GetString(StrID.OdoDriverIDEntry_STR));
          cbc.AddItem(5, GetString(StrID.OtherEntry_STR));
          cbc.AddItem(6, GetString(StrID.OtherOdoEntry_STR));
-         cbc.AddItem(7, GetString(StrID.OtherDriverIDERntry_STR));
+         cbc.AddItem(7, GetString(StrID.OtherDriverIDEntry_STR));
          cbc.AddItem(8, GetString(StrID.OtherOdoDriverIDEntry_STR));
          cbc.AddItem(9, GetString(StrID.LimitEntry_STR));
          cbc.AddItem(10, GetString(StrID.LimitOdoEntry_STR));

@@ -212,13 +212,13 @@ namespace EZConfig
 						// pump plus one other on slot 5, port 2 gives iRBCount 2 and iIBMCount 1,
 						// which is an error.
 						if(iIBMCount > 1 || (iRBCount > 1 && iIBMCount == 1)) {
-							sError = GetString(StrID.IBMUnigueIRB_ERR);
+							sError = GetString(StrID.IBMUniqueIRB_ERR);
 						}
 						// Protocol 16 allows at most two pumps per slot and port, and all of them
 						// must be protocol 16. For example, two protocol 16 pumps plus one other
 						// give iRBCount 3 > iIBECount 2, which is an error.
 						if(iIBECount > 2 || (iIBECount > 0 && iRBCount > iIBECount)) {
-							sError = GetString(StrID.IBEUnigueIRB_ERR);
+							sError = GetString(StrID.IBEUniqueIRB_ERR);
 						}
 					}
 					ProcessError(sError);
