@@ -422,7 +422,7 @@ namespace EZConfig
 				// row is removed.
 				if (Confirm)
 				{
-					if (!GoodResult(EZClient.SetGradePrice((int)rw["ID"], (short)rw["Level"], (double)0)))
+					if (!GoodResult(EZClient.SetGradePrice((int)rw["ID"], (short)rw["Level"], 0)))
 						break;
 				}
 				LeaveLastRow();
@@ -1080,17 +1080,17 @@ namespace EZConfig
 			_tanksTable.Columns["TankGradeID"].DefaultValue = (_gradesTable.Rows.Count > 0
 								?(int)_gradesTable.Rows[0]["ID"]:-1);
 			_tanksTable.Columns["TankType"].DefaultValue = (short)EZClientLib.TankType.UNKNOWN;
-			_tanksTable.Columns["Capacity"].DefaultValue = (double)15500;
+			_tanksTable.Columns["Capacity"].DefaultValue = 15500.0;
 			_tanksTable.Columns["Diameter"].DefaultValue = 2.54;
 
-			_tanksTable.Columns["TheoVolume"].DefaultValue = (double)0;
-			_tanksTable.Columns["GaugeVolume"].DefaultValue = (double)0;
-			_tanksTable.Columns["GaugeTCVolume"].DefaultValue = (double)0;
-			_tanksTable.Columns["GaugeUllage"].DefaultValue = (double)0;
-			_tanksTable.Columns["GaugeTemperature"].DefaultValue = (double)0;
-			_tanksTable.Columns["GaugeLevel"].DefaultValue = (double)0;
-			_tanksTable.Columns["GaugeWaterVolume"].DefaultValue = (double)0;
-			_tanksTable.Columns["GaugeWaterLevel"].DefaultValue = (double)0;
+			_tanksTable.Columns["TheoVolume"].DefaultValue = 0.0;
+			_tanksTable.Columns["GaugeVolume"].DefaultValue = 0.0;
+			_tanksTable.Columns["GaugeTCVolume"].DefaultValue = 0.0;
+			_tanksTable.Columns["GaugeUllage"].DefaultValue = 0.0;
+			_tanksTable.Columns["GaugeTemperature"].DefaultValue = 0.0;
+			_tanksTable.Columns["GaugeLevel"].DefaultValue = 0.0;
+			_tanksTable.Columns["GaugeWaterVolume"].DefaultValue = 0.0;
+			_tanksTable.Columns["GaugeWaterLevel"].DefaultValue = 0.0;
 			
 			// A port of -1 means a new tank starts with no probe, which matches slot -1 and probe
 			// number 0.
