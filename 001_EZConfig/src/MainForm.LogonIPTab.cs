@@ -366,7 +366,7 @@ namespace EZConfig
 			{			
 				nType = (short)row["TankType"];
 				nGradeID = (int)row["TankGradeID"];
-				nID = (	int)row["ID"];
+				nID = (int)row["ID"];
 				szTankName = row["Name"].ToString() ;
 
 				if (nType == (int)ETankType.VIRTUAL)

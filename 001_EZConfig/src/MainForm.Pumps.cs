@@ -96,7 +96,7 @@ namespace EZConfig
 					int iPumpPortID = Convert.ToInt32(e.Row["PumpPortID"]);
 					short iAddress = Convert.ToInt16(e.Row["Address"]);
 					foreach(DataRow dr in _ZigBeeTable.Rows) {
-						int iSlot = - 1;
+						int iSlot = -1;
 						EZBDeviceType eType = (EZBDeviceType)(short)dr["DeviceType"];
 						// Device types in each of the four groups map to slots 1 to 4. For
 						// example, LEDSign_Pump_3 gives slot 3. A ZigBee device in the proposed
