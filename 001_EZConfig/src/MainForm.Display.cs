@@ -230,14 +230,14 @@ namespace EZConfig
 			string[]	pTypesNames = new string[128];					   
 			int[]	   pTypesIDs   = new int[128];					   
  
-			for (int pumpID = 1; pumpID < 128; pumpID++)
+			for (int pumpType = 1; pumpType < 128; pumpType++)
 			{
-				string	sectName = "PumpType" + pumpID.ToString("000");
+				string	sectName = "PumpType" + pumpType.ToString("000");
 				DriverIni.GoToSection(sectName);
 				string	tmp = DriverIni.GetValue("Name");
 				if (tmp.Length > 0)
 				{
-					if ((_defaultPump == 2) || pumpID == 4 || pumpID == 29 || pumpID == 36){
+					if ((_defaultPump == 2) || pumpType == 4 || pumpType == 29 || pumpType == 36){
 					
 						int pos;
 
@@ -250,7 +250,7 @@ namespace EZConfig
 							pTypesIDs[pos]   = pTypesIDs  [pos-1];
 						}
 
-						pTypesIDs[pos]	 = pumpID;
+						pTypesIDs[pos]	 = pumpType;
 						pTypesNames[pos] = tmp;
 						pTypesCount++;
 					}
