@@ -132,7 +132,7 @@ namespace EZConfig
 					// 4, the mux slot follows the slot. For slots 1 to 4, a mux slot that now
 					// equals the slot or is above 4 is cleared to -1.
 					int iMuxSlotZBID = (int)e.Row["MuxSlotZBID"];
-					if((int)e.Row["MuxSlotZBID"] >= 1) {
+					if(iMuxSlotZBID >= 1) {
 						if(iSlotID > 4) {
 							e.Row["MuxSlotZBID"] = iSlotID;
 						}
