@@ -95,7 +95,7 @@ namespace EZConfig
 			ctrl_Combo = new DataGridComboBoxColumn();
 			foreach (DataRow row in _portsTable.Rows)
 			{
-				if (row["Name"].ToString().ToUpper().StartsWith("USB") && (int)row["ProtocolID"] > 1)
+				if (row["Name"].ToString().ToUpper().StartsWith("USB") && (int)row["ProtocolID"] > (int)EZConfigLib.XProtocol.PROTOCOL_AC_DEVICE)
 					ctrl_Combo.AddItem((int)row["ID"], row["Name"].ToString());
 			}
 
@@ -113,7 +113,7 @@ namespace EZConfig
 			foreach (DataRow row in _ZigBeeTable.Rows)
 			{
 				EZBDeviceType type = (EZBDeviceType)(short)row["DeviceType"];
-				if (((int)type >= 5 && (int)type <= 9) || ((int)type >= 20 && (int)type <= 24))
+				if ((type >= EZBDeviceType.EZREMOTE_WIRELESS_ZBDEVICE && type <= EZBDeviceType.EZREMOTE_SLOT4_ZBDEVICE) || (type >= EZBDeviceType.EZEMB_WIRELESS_ZBDEVICE && type <= EZBDeviceType.EZEMB_SLOT4_ZBDEVICE))
 				{
 					ctrl_Combo.AddItem((int)row["ID"], (string)row["Name"]);
 				}
@@ -227,17 +227,17 @@ namespace EZConfig
 			ctrl_Combo = new DataGridComboBoxColumn();
 
 			int	pTypesCount = 0;
-			string[]	pTypesNames = new string[SINK_ZB_STATUS_EVENT];					   
-			int[]	   pTypesIDs   = new int[SINK_ZB_STATUS_EVENT];					   
+			string[]	pTypesNames = new string[128];					   
+			int[]	   pTypesIDs   = new int[128];					   
  
-			for (int pumpID = 1; pumpID < SINK_ZB_STATUS_EVENT; pumpID++)
+			for (int pumpType = 1; pumpType < 128; pumpType++)
 			{
-				string	sectName = "PumpType" + pumpID.ToString("000");
+				string	sectName = "PumpType" + pumpType.ToString("000");
 				DriverIni.GoToSection(sectName);
 				string	tmp = DriverIni.GetValue("Name");
 				if (tmp.Length > 0)
 				{
-					if ((_defaultPump == 2) || pumpID == 4 || pumpID == 29 || pumpID == 36){
+					if ((_defaultPump == 2) || pumpType == 4 || pumpType == 29 || pumpType == 36){
 					
 						int pos;
 
@@ -250,7 +250,7 @@ namespace EZConfig
 							pTypesIDs[pos]   = pTypesIDs  [pos-1];
 						}
 
-						pTypesIDs[pos]	 = pumpID;
+						pTypesIDs[pos]	 = pumpType;
 						pTypesNames[pos] = tmp;
 						pTypesCount++;
 					}
@@ -590,8 +590,8 @@ namespace EZConfig
 				}
 				if (((DataView)Grid.DataSource).Table.TableName == "Pumps")
 				{
-					short nozzleCount = (short)Grid[Grid.CurrentRowIndex, _priceLevels < 2 ? 8 : 10];
-					SelectHosesGrid((int)Grid[Grid.CurrentRowIndex, 0], nozzleCount);
+					short priceFormat = (short)Grid[Grid.CurrentRowIndex, _priceLevels < 2 ? 8 : 10];
+					SelectHosesGrid((int)Grid[Grid.CurrentRowIndex, 0], priceFormat);
 					return;
 				}
 				if (((DataView)Grid.DataSource).Table.TableName == "Hoses")

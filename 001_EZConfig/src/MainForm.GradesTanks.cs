@@ -158,7 +158,7 @@ namespace EZConfig
             EZServerDNSTB.ValidatingType = typeof(System.Net.IPAddress);
             EZServerGatewayTB.ValidatingType = typeof(System.Net.IPAddress);
 
-            CINIFile EZClientIni = new CINIFile(@"\EZForecourt\EZClient.ini");
+            CINIFile EZClientIni = new CINIFile(EZClientININame);
             EZClientIni.GoToSection("Server");
 
             // The name is upper-cased and trimmed before the comparisons below, so "<local>" and
@@ -312,7 +312,7 @@ namespace EZConfig
             //
             tableStyle.AllowSorting = false;
             Grid.TableStyles.Clear();
-            Grid.TableStyles.Add((DataGridTableStyle)tableStyle);
+            Grid.TableStyles.Add(tableStyle);
 
             ShowTabs();
             SetButtonsEnabled();
@@ -367,7 +367,7 @@ namespace EZConfig
                     double val = -1;
                     try
                     {
-                        val = (double)Convert.ToDouble(e.ProposedValue);
+                        val = Convert.ToDouble(e.ProposedValue);
                     }
                     catch (System.Exception)
                     {
@@ -390,14 +390,14 @@ namespace EZConfig
         private bool DeleteGradePrice(int GradeID, bool Confirm)
         {
             // The search starts at 1, so with levels 1, 2 and 3 it settles on 3.
-            short MinLevel = 1;
+            short MaxLevel = 1;
             foreach (DataRow rw in _gradePricesTable.Rows)
             {
                 if ((int)rw["ID"] != GradeID)
                     continue;
 
-                if ((short)rw["Level"] > MinLevel)
-                    MinLevel = (short)rw["Level"];
+                if ((short)rw["Level"] > MaxLevel)
+                    MaxLevel = (short)rw["Level"];
             }
 
             foreach (DataRow rw in _gradePricesTable.Rows)
@@ -405,13 +405,13 @@ namespace EZConfig
                 if ((int)rw["ID"] != GradeID)
                     continue;
 
-                if ((short)rw["Level"] != MinLevel)
+                if ((short)rw["Level"] != MaxLevel)
                     continue;
 
                 if (Confirm)
                 {
                     if (MessageBox.Show(this, GetString(StrID.DeletePrice_STR) +
-                        MinLevel.ToString() + " ?", _EZConfigStr, MessageBoxButtons.YesNo,
+                        MaxLevel.ToString() + " ?", _EZConfigStr, MessageBoxButtons.YesNo,
                         MessageBoxIcon.Question) != DialogResult.Yes)
                     {
                         break;
@@ -422,7 +422,7 @@ namespace EZConfig
 				// row is removed.
 				if (Confirm)
 				{
-					if (!GoodResult(EZClient.SetGradePrice((int)rw["ID"], (short)rw["Level"], (double)0)))
+					if (!GoodResult(EZClient.SetGradePrice((int)rw["ID"], (short)rw["Level"], 0)))
 						break;
 				}
 				LeaveLastRow();
@@ -613,7 +613,7 @@ namespace EZConfig
                         {
                             // A value that cannot be converted leaves -1, which then fails the
                             // positive-number test.
-                            Number = (int)Convert.ToInt32(e.ProposedValue);
+                            Number = Convert.ToInt32(e.ProposedValue);
                         }
                         catch (System.Exception)
                         {
@@ -747,7 +747,7 @@ namespace EZConfig
             int GradeID = (int)rw["ID"];
             // The grade is added locally only after the controller accepts it. The flag stops
             // RowChanged from saving it twice.
-            if (SaveGrade((DataRow)rw))
+            if (SaveGrade(rw))
             {
                 AddRow(_gradesTable, rw);
                 //
@@ -905,14 +905,14 @@ namespace EZConfig
 			// Build sorted list of grade types
 			//
 			int count = 0;
-			// Grade types come from the GradeType sections of the ini file, and
-			// SINK_ZB_STATUS_EVENT sets how many sections are read.
-			string[] Names = new string[SINK_ZB_STATUS_EVENT];
-			int[] Values = new int[SINK_ZB_STATUS_EVENT];
+			// Grade types come from the GradeType sections of the ini file, GradeType00 to
+			// GradeType127.
+			string[] Names = new string[128];
+			int[] Values = new int[128];
 			// Insertion sort by name, ignoring case, with Values moved in step so each name keeps
 			// its own type index. Sections with no Name are skipped, so the list can be shorter
 			// than the arrays.
-			for (int i = 0; i < SINK_ZB_STATUS_EVENT; ++i)
+			for (int i = 0; i < 128; ++i)
 			{
 				// Section names use two digits, as in "GradeType00" and "GradeType07".
 				string Type = "GradeType" + i.ToString("00");
@@ -1011,17 +1011,17 @@ namespace EZConfig
                     e.Row["ProbeNo"] = e.Row["Number"];
                     e.Row["ProbeType"] = (int)(HasMVC ? EZClientLib.ProbeType.MAGNETOSTRICTIVE : EZClientLib.ProbeType.GENERIC);
                     e.Row["ProbeSerialNo"] = 0;
-                    int FreeSlots = 0;
-                    int SlotsUsed = 0;
-                    int TotalSlots = 0;
+                    int ZigBeeCount = 0;
+                    int PumpCount = 0;
+                    int ProbeSensorCount = 0;
 
                     int Slot;
                     // The slot chosen is the first one, from 1 to 4, where SlotCount reports no
-                    // free and no used slots. If none qualifies, the loop leaves Slot at 5.
+                    // ZigBee device and no pump. If none qualifies, the loop leaves Slot at 5.
                     for (Slot = 1; Slot <= 4; ++Slot)
                     {
-                        SlotCount(PortNumber, Slot, ref FreeSlots, ref SlotsUsed, ref TotalSlots);
-                        if (FreeSlots == 0 && SlotsUsed == 0)
+                        SlotCount(PortNumber, Slot, ref ZigBeeCount, ref PumpCount, ref ProbeSensorCount);
+                        if (ZigBeeCount == 0 && PumpCount == 0)
                             break;
                     }
                     e.Row["SlotZBID"] = Slot;
@@ -1077,20 +1077,20 @@ namespace EZConfig
 			_tanksTable.Columns["Number"].DefaultValue = TankNumber;
 			_tanksTable.Columns["Name"].DefaultValue = GetString(StrID.DefTankName_STR) + TankNumber.ToString();
 			// A new tank takes the first grade in the table, or -1 when there are no grades.
-			_tanksTable.Columns["TankGradeID"].DefaultValue = ((int)_gradesTable.Rows.Count > 0
+			_tanksTable.Columns["TankGradeID"].DefaultValue = (_gradesTable.Rows.Count > 0
 								?(int)_gradesTable.Rows[0]["ID"]:-1);
 			_tanksTable.Columns["TankType"].DefaultValue = (short)EZClientLib.TankType.UNKNOWN;
-			_tanksTable.Columns["Capacity"].DefaultValue = (double)15500;
-			_tanksTable.Columns["Diameter"].DefaultValue = (double)2.54;
+			_tanksTable.Columns["Capacity"].DefaultValue = 15500.0;
+			_tanksTable.Columns["Diameter"].DefaultValue = 2.54;
 
-			_tanksTable.Columns["TheoVolume"].DefaultValue = (double)0;
-			_tanksTable.Columns["GaugeVolume"].DefaultValue = (double)0;
-			_tanksTable.Columns["GaugeTCVolume"].DefaultValue = (double)0;
-			_tanksTable.Columns["GaugeUllage"].DefaultValue = (double)0;
-			_tanksTable.Columns["GaugeTemperature"].DefaultValue = (double)0;
-			_tanksTable.Columns["GaugeLevel"].DefaultValue = (double)0;
-			_tanksTable.Columns["GaugeWaterVolume"].DefaultValue = (double)0;
-			_tanksTable.Columns["GaugeWaterLevel"].DefaultValue = (double)0;
+			_tanksTable.Columns["TheoVolume"].DefaultValue = 0.0;
+			_tanksTable.Columns["GaugeVolume"].DefaultValue = 0.0;
+			_tanksTable.Columns["GaugeTCVolume"].DefaultValue = 0.0;
+			_tanksTable.Columns["GaugeUllage"].DefaultValue = 0.0;
+			_tanksTable.Columns["GaugeTemperature"].DefaultValue = 0.0;
+			_tanksTable.Columns["GaugeLevel"].DefaultValue = 0.0;
+			_tanksTable.Columns["GaugeWaterVolume"].DefaultValue = 0.0;
+			_tanksTable.Columns["GaugeWaterLevel"].DefaultValue = 0.0;
 			
 			// A port of -1 means a new tank starts with no probe, which matches slot -1 and probe
 			// number 0.

@@ -27,7 +27,7 @@ namespace EZConfig
 			bool usbPortFound = false;
 			foreach (DataRow row in _portsTable.Rows)
 			{
-				if ((int)row["ProtocolID"] > 1)
+				if ((int)row["ProtocolID"] > (int)EZConfigLib.XProtocol.PROTOCOL_AC_DEVICE)
 				{
 					if (((string)row["Name"]).ToUpper().StartsWith("USB"))
 					{
@@ -208,7 +208,7 @@ namespace EZConfig
 		{
 			if (!_loggedOn)
 			{
-				CINIFile ini = new CINIFile("\\EZForecourt\\EZClient.ini");
+				CINIFile ini = new CINIFile(EZClientININame);
 				ini.GoToSection("Server");
 				ServerName = (ini.GetValue("name")).ToUpper().Trim();
 
@@ -262,7 +262,7 @@ namespace EZConfig
 					else if (SetupButton.Enabled)
 					{
 						SetupButton.Pushed = true;
-						SelectIPAdddressSetup();
+						SelectIPAddressSetup();
 					}
 					else
 					{
@@ -300,7 +300,7 @@ namespace EZConfig
 			SetupButton.Enabled = false;			
 		}
 
-		private void SelectIPAdddressSetup ()
+		private void SelectIPAddressSetup ()
 		{
 			ShowTabs();
 			SetupIPAddressTab() ;
@@ -310,7 +310,7 @@ namespace EZConfig
 
 		private void SelectCardClientRow(int RowNum)
 		{
-			int count = (int) Grid.BindingContext[Grid.DataSource].Count ;
+			int count = Grid.BindingContext[Grid.DataSource].Count ;
 
 			if (count <= 0) return;
 
@@ -366,7 +366,7 @@ namespace EZConfig
 			{			
 				nType = (short)row["TankType"];
 				nGradeID = (int)row["TankGradeID"];
-				nID = (	int)row["ID"];
+				nID = (int)row["ID"];
 				szTankName = row["Name"].ToString() ;
 
 				if (nType == (int)ETankType.VIRTUAL)
@@ -379,7 +379,7 @@ namespace EZConfig
 
 		private void SelectTankRow(int RowNum)
 		{
-			int count = (int) Grid.BindingContext[Grid.DataSource].Count ;
+			int count = Grid.BindingContext[Grid.DataSource].Count ;
 
 			if (_currentTankRow == RowNum || count <= 0) return;
 
@@ -423,7 +423,7 @@ namespace EZConfig
 
 		private void SelectSetupRow (int RowNum)
 		{
-			int count = (int) Grid.BindingContext[Grid.DataSource].Count ;
+			int count = Grid.BindingContext[Grid.DataSource].Count ;
 
 			if (count <= 0) return;
 
@@ -437,7 +437,7 @@ namespace EZConfig
 
 		private void SelectSensorRow(int RowNum)
 		{
-			int count = (int) Grid.BindingContext[Grid.DataSource].Count ;
+			int count = Grid.BindingContext[Grid.DataSource].Count ;
 
 			if (_currentSensorRow == RowNum || count <= 0) return;
 
@@ -529,7 +529,7 @@ namespace EZConfig
 			SetupIPAddressTab();
 		}
 
-		private void EZServerRelaodBN_Click(object sender, System.EventArgs e)
+		private void EZServerReloadBN_Click(object sender, System.EventArgs e)
 		{
 			LoadEZForecourtIPConfig();
 		}
@@ -737,7 +737,7 @@ namespace EZConfig
 				GoodResult(EZClient.WDReset());
 				EZClient.ClientLogoff();
 				_loggedOn = false;
-				SelectIPAdddressSetup();
+				SelectIPAddressSetup();
 			}
 
 		}

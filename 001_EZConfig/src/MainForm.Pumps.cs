@@ -96,22 +96,22 @@ namespace EZConfig
 					int iPumpPortID = Convert.ToInt32(e.Row["PumpPortID"]);
 					short iAddress = Convert.ToInt16(e.Row["Address"]);
 					foreach(DataRow dr in _ZigBeeTable.Rows) {
-						int iSlot = - 1;
+						int iSlot = -1;
 						EZBDeviceType eType = (EZBDeviceType)(short)dr["DeviceType"];
 						// Device types in each of the four groups map to slots 1 to 4. For
 						// example, LEDSign_Pump_3 gives slot 3. A ZigBee device in the proposed
 						// slot makes it unavailable. Other device types keep iSlot at -1 and never
 						// match.
-						if((int)eType >= (int)EZBDeviceType.LEDSign_Pump_1 && (int)eType <= (int)EZBDeviceType.LEDSign_Pump_4) {
+						if(eType >= EZBDeviceType.LEDSign_Pump_1 && eType <= EZBDeviceType.LEDSign_Pump_4) {
 							iSlot = (int)eType - (int)EZBDeviceType.LEDSign_Pump_1 + 1;
 						}
-						else if((int)eType >= (int)EZBDeviceType.Indoor_Pump_1 && (int)eType <= (int)EZBDeviceType.Indoor_Pump_4) {
+						else if(eType >= EZBDeviceType.Indoor_Pump_1 && eType <= EZBDeviceType.Indoor_Pump_4) {
 							iSlot = (int)eType - (int)EZBDeviceType.Indoor_Pump_1 + 1;
 						}
-						else if((int)eType >= (int)EZBDeviceType.Pump_Status_1 && (int)eType <= (int)EZBDeviceType.Pump_Status_4) {
+						else if(eType >= EZBDeviceType.Pump_Status_1 && eType <= EZBDeviceType.Pump_Status_4) {
 							iSlot = (int)eType - (int)EZBDeviceType.Pump_Status_1 + 1;
 						}
-						else if((int)eType >= (int)EZBDeviceType.POS_Pump_1 && (int)eType <= (int)EZBDeviceType.POS_Pump_4) {
+						else if(eType >= EZBDeviceType.POS_Pump_1 && eType <= EZBDeviceType.POS_Pump_4) {
 							iSlot = (int)eType - (int)EZBDeviceType.POS_Pump_1 + 1;
 						}
 						if(iSlot == iSlotID) {
@@ -132,7 +132,7 @@ namespace EZConfig
 					// 4, the mux slot follows the slot. For slots 1 to 4, a mux slot that now
 					// equals the slot or is above 4 is cleared to -1.
 					int iMuxSlotZBID = (int)e.Row["MuxSlotZBID"];
-					if((int)e.Row["MuxSlotZBID"] >= 1) {
+					if(iMuxSlotZBID >= 1) {
 						if(iSlotID > 4) {
 							e.Row["MuxSlotZBID"] = iSlotID;
 						}
@@ -199,7 +199,7 @@ namespace EZConfig
 							short iProtType;
 							if(iID != (int)dr["ID"] && iSlotZBID == (int)dr["SlotZBID"] && iPumpPortID == (int)dr["PumpPortID"]) {
 								iRBCount++;
-								iProtType = _pumpType2ProtocolType[(int)(short)dr["PumpType"]];
+								iProtType = _pumpType2ProtocolType[(short)dr["PumpType"]];
 								if(iProtType == 12) {
 									iIBMCount++;
 								}
@@ -212,13 +212,13 @@ namespace EZConfig
 						// pump plus one other on slot 5, port 2 gives iRBCount 2 and iIBMCount 1,
 						// which is an error.
 						if(iIBMCount > 1 || (iRBCount > 1 && iIBMCount == 1)) {
-							sError = GetString(StrID.IBMUnigueIRB_ERR);
+							sError = GetString(StrID.IBMUniqueIRB_ERR);
 						}
 						// Protocol 16 allows at most two pumps per slot and port, and all of them
 						// must be protocol 16. For example, two protocol 16 pumps plus one other
 						// give iRBCount 3 > iIBECount 2, which is an error.
 						if(iIBECount > 2 || (iIBECount > 0 && iRBCount > iIBECount)) {
-							sError = GetString(StrID.IBEUnigueIRB_ERR);
+							sError = GetString(StrID.IBEUniqueIRB_ERR);
 						}
 					}
 					ProcessError(sError);
@@ -258,16 +258,16 @@ namespace EZConfig
 				}
 				foreach(DataRow dr in _ZigBeeTable.Rows) {
 					EZBDeviceType eType = (EZBDeviceType)(short)dr["DeviceType"];
-					if((int)eType >= (int)EZBDeviceType.LEDSign_Pump_1 && (int)eType <= (int)EZBDeviceType.LEDSign_Pump_4) {
+					if(eType >= EZBDeviceType.LEDSign_Pump_1 && eType <= EZBDeviceType.LEDSign_Pump_4) {
 						bSlotConfig[(int)eType - (int)EZBDeviceType.LEDSign_Pump_1] = true;
 					}
-					else if((int)eType >= (int)EZBDeviceType.Indoor_Pump_1 && (int)eType <= (int)EZBDeviceType.Indoor_Pump_4) {
+					else if(eType >= EZBDeviceType.Indoor_Pump_1 && eType <= EZBDeviceType.Indoor_Pump_4) {
 						bSlotConfig[(int)eType - (int)EZBDeviceType.Indoor_Pump_1] = true;
 					}
-					else if((int)eType >= (int)EZBDeviceType.Pump_Status_1 && (int)eType <= (int)EZBDeviceType.Pump_Status_4) {
+					else if(eType >= EZBDeviceType.Pump_Status_1 && eType <= EZBDeviceType.Pump_Status_4) {
 						bSlotConfig[(int)eType - (int)EZBDeviceType.Pump_Status_1] = true;
 					}
-					else if((int)eType >= (int)EZBDeviceType.POS_Pump_1 && (int)eType <= (int)EZBDeviceType.POS_Pump_4) {
+					else if(eType >= EZBDeviceType.POS_Pump_1 && eType <= EZBDeviceType.POS_Pump_4) {
 						bSlotConfig[(int)eType - (int)EZBDeviceType.POS_Pump_1] = true;
 					}
 				}

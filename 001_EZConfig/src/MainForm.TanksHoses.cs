@@ -136,21 +136,20 @@ namespace EZConfig
 			}
 			else if (e.Column.ColumnName == "SlotZBID")
 			{
-				int	numSlot1Used = 0;
-				int	numSlot2234Used = 0;
-				int	numEzIBrUsed = 0;
+				int	zigBeeCount = 0;
+				int	pumpCount = 0;
+				int	probeSensorCount = 0;
 
 				// There is no try/catch here, unlike the other columns, so a value that cannot be
 				// converted to an integer throws out of the handler.
 				int	slotZB = Convert.ToInt32(e.ProposedValue);
-				// The gauge port ID is passed to SlotCount as the probe type argument.
-				int	probeType = (int)e.Row["TankPortID"];
+				int	portID = (int)e.Row["TankPortID"];
 
 				//Check slot use
-				SlotCount(probeType, slotZB, ref numSlot1Used, ref numSlot2234Used, ref numEzIBrUsed);
-				// EZIBr use is counted but not checked here, so only the physical slots 1 to 4
-				// block a second tank from taking the same slot.
-				if ((numSlot2234Used > 0) || (numSlot1Used > 0))
+				SlotCount(portID, slotZB, ref zigBeeCount, ref pumpCount, ref probeSensorCount);
+				// Tanks and sensors on the slot are counted but not checked here, so only ZigBee
+				// devices and pumps on it keep a tank from taking the slot.
+				if ((pumpCount > 0) || (zigBeeCount > 0))
 				{
 					error = GetString(StrID.SlotInUse_ERR);
 				}
@@ -422,7 +421,7 @@ namespace EZConfig
 			{
 				// ZigBee devices with a DeviceType from 15 to 19 are offered as EZIBr choices next
 				// to slots 1 to 4.
-				if (((short)(row["DeviceType"])) >= 15 && ((short)(row["DeviceType"])) <= 19)
+				if (((short)(row["DeviceType"])) >= (int)EZBDeviceType.EZIBR_WIRELESS_ZBDEVICE && ((short)(row["DeviceType"])) <= (int)EZBDeviceType.EZIBR_SLOT4_ZBDEVICE)
 				{
 					_tanksSlotLB.AddItem((int)row["ID"], (string)row["Name"]);
 				}
@@ -711,7 +710,7 @@ namespace EZConfig
 			}
 			else
 			{
-				return GoodResult(EZClient.SetHosePropertiesEx3((int)dr["ID"], (int)dr["Number"], (int)dr["HosePumpID"], (int)dr["HoseTankID"], (int)dr["PhysicalNumber"], (double)dr["MtrTheoValue"], (double)dr["MtrTheoVolume"], (double)dr["MtrElecValue"], (double)dr["MtrElecVolume"], (short)dr["UVEANtenna"], (double)dr["Price1"], (double)dr["Price2"], (double)dr["Price3"], (double)dr["Price4"], (short)dr["Enabled"]));
+				return GoodResult(EZClient.SetHosePropertiesEx3((int)dr["ID"], (int)dr["Number"], (int)dr["HosePumpID"], (int)dr["HoseTankID"], (int)dr["PhysicalNumber"], (double)dr["MtrTheoValue"], (double)dr["MtrTheoVolume"], (double)dr["MtrElecValue"], (double)dr["MtrElecVolume"], (short)dr["UVEAntenna"], (double)dr["Price1"], (double)dr["Price2"], (double)dr["Price3"], (double)dr["Price4"], (short)dr["Enabled"]));
 			}
 		}
 
