@@ -738,7 +738,7 @@ namespace EZConfig
 			_ZigBeeTable.Columns["ID"].DefaultValue = ID;
 			_ZigBeeTable.Columns["Number"].DefaultValue = Number;
 			_ZigBeeTable.Columns["Name"].DefaultValue = "EZR " + Number.ToString() ;//EZR#.
-			_ZigBeeTable.Columns["DeviceType"].DefaultValue = (short)5;
+			_ZigBeeTable.Columns["DeviceType"].DefaultValue = (short)EZBDeviceType.EZREMOTE_WIRELESS_ZBDEVICE;
 			_ZigBeeTable.Columns["SerialNumber"].DefaultValue = "0000/00";
 			_ZigBeeTable.Columns["PortID"].DefaultValue = 1;
 		}
@@ -778,12 +778,12 @@ namespace EZConfig
 		/// </summary>
 		private int DeviceType2Slot(Int16 DeviceType)
 		{
-			if (DeviceType >= 6 && DeviceType <= 9)
-				return DeviceType - 5;
-			else if (DeviceType >= 11 && DeviceType <= 14)
-				return DeviceType - 10;
-			else if (DeviceType >= 16 && DeviceType <= 19)
-				return DeviceType - 15;
+			if (DeviceType >= (int)EZBDeviceType.EZREMOTE_SLOT1_ZBDEVICE && DeviceType <= (int)EZBDeviceType.EZREMOTE_SLOT4_ZBDEVICE)
+				return DeviceType - (int)EZBDeviceType.EZREMOTE_WIRELESS_ZBDEVICE;
+			else if (DeviceType >= (int)EZBDeviceType.EZPS_SLOT1_ZBDEVICE && DeviceType <= (int)EZBDeviceType.EZPS_SLOT4_ZBDEVICE)
+				return DeviceType - (int)EZBDeviceType.EZPS_WIRELESS_ZBDEVICE;
+			else if (DeviceType >= (int)EZBDeviceType.EZIBR_SLOT1_ZBDEVICE && DeviceType <= (int)EZBDeviceType.EZIBR_SLOT4_ZBDEVICE)
+				return DeviceType - (int)EZBDeviceType.EZIBR_WIRELESS_ZBDEVICE;
 			else
 				return 0;
 		}

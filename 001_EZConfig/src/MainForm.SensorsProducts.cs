@@ -382,7 +382,7 @@ namespace EZConfig
 				_sensorsSlotLB.AddItem(i,GetString(StrID.Slot_STR)+i.ToString(" 0"));
 			// Devices with DeviceType 15 to 19 are added by their ID next to slots 1 to 4.
 			foreach(DataRow dr in _ZigBeeTable.Rows)
-				if ((short)dr["DeviceType"]>=15 && (short)dr["DeviceType"]<=19)
+				if ((short)dr["DeviceType"]>=(int)EZBDeviceType.EZIBR_WIRELESS_ZBDEVICE && (short)dr["DeviceType"]<=(int)EZBDeviceType.EZIBR_SLOT4_ZBDEVICE)
 					_sensorsSlotLB.AddItem((int)dr["ID"],(string)dr["Name"]);
 			
 			_sensorsSlotLB.MappingName = "SlotZBID";
