@@ -60,18 +60,18 @@ namespace EZConfig
 				}
 				else if (sPortID<=4)
 				{
-					// Ports 1 to 4 take the first slot with zero bC and iC; if all four are taken
+					// Ports 1 to 4 take the first slot with no ZigBee device or pump; if all four are taken
 					// the loop leaves Slot at 5.
 					e.Row["SensorType"]=(int)Constants.SensorType.XPTec;
 					e.Row["SensorSerialNo"]=0;
-					int bC=0;
-					int iC=0;
-					int oC=0;
+					int ZigBeeCount=0;
+					int PumpCount=0;
+					int ProbeSensorCount=0;
 					int Slot=1;
 					for (Slot=1;Slot<=4;Slot++)
 					{
-						SlotCount(sPortID,Slot,ref bC,ref iC,ref oC);
-						if (bC==0 && iC==0) break;
+						SlotCount(sPortID,Slot,ref ZigBeeCount,ref PumpCount,ref ProbeSensorCount);
+						if (ZigBeeCount==0 && PumpCount==0) break;
 					}
 					e.Row["SlotZBID"]=Slot;
 					_sensorsAddressCol.ReadOnly=true;
@@ -188,14 +188,14 @@ namespace EZConfig
 			}
 			else if (e.Column.ColumnName=="SlotZBID")
 			{
-				// A slot counts as in use on this port when either bC or iC is above zero.
-				int bC=0;
-				int iC=0;
-				int oC=0;
+				// A slot counts as in use on this port when a ZigBee device or a pump uses it.
+				int ZigBeeCount=0;
+				int PumpCount=0;
+				int ProbeSensorCount=0;
 				int Slot=Convert.ToInt32(e.ProposedValue);
 				int PortID=(int)e.Row["SensorPortID"];
-				SlotCount(PortID,Slot,ref bC,ref iC,ref oC);
-				if (iC>0 || bC>0)
+				SlotCount(PortID,Slot,ref ZigBeeCount,ref PumpCount,ref ProbeSensorCount);
+				if (PumpCount>0 || ZigBeeCount>0)
 				{
 					error=GetString(StrID.SlotInUse_ERR);
 				}

@@ -115,13 +115,13 @@ namespace EZConfig {
 
         // a safeguard against resetting it to None, if it is already in use
         int Slot = DeviceType2Slot(DeviceType);
-        int Slot0ID = 0, Slot1ID = 0, Slot2ID = 0;
+        int ZigBeeCount = 0, PumpCount = 0, ProbeSensorCount = 0;
         int PortID = Convert.ToInt32(e.Row["PortID"]);
 
-        SlotCount( PortID, Slot, ref Slot0ID, ref Slot1ID, ref Slot2ID );
-        // Only slot 1 and slot 2 references block the change; on block the handler returns before
+        SlotCount( PortID, Slot, ref ZigBeeCount, ref PumpCount, ref ProbeSensorCount );
+        // Only pump, probe and sensor uses block the change; on block the handler returns before
         // ProcessError, so any earlier message is not shown.
-        if (Slot1ID > 0 || Slot2ID > 0 )
+        if (PumpCount > 0 || ProbeSensorCount > 0 )
         {
           ProcessError( GetString(StrID.SlotInUse_ERR) );
           return;
