@@ -484,9 +484,9 @@ namespace EZConfig
          cbc = new DataGridComboBoxColumn();
          int count = 0;
          // over allocate list
-         string[] listStrings = new string[SINK_ZB_STATUS_EVENT];
-         int[] listStringsNumber = new int[SINK_ZB_STATUS_EVENT];
-         for (int n = 0; n < SINK_ZB_STATUS_EVENT; n++)
+         string[] listStrings = new string[128];
+         int[] listStringsNumber = new int[128];
+         for (int n = 0; n < 128; n++)
          {
             // Section names are zero-padded to two digits, for example "GradeType07".
             string section = "GradeType" + n.ToString("00");
@@ -667,9 +667,9 @@ namespace EZConfig
 
          int count = 0;
          // over allocate list
-         string[] listStrings = new string[SINK_ZB_STATUS_EVENT];
-         int[] listStringsNumber = new int[SINK_ZB_STATUS_EVENT];
-         for (int n = 2; n < SINK_ZB_STATUS_EVENT; n++)
+         string[] listStrings = new string[128];
+         int[] listStringsNumber = new int[128];
+         for (int n = 2; n < 128; n++)
          {
             // Section names are zero-padded to three digits, for example "Protocol012".
             string section = "Protocol" + n.ToString("000");
