@@ -107,7 +107,7 @@ namespace EZConfig
                // Types 4 to 7 are the linked types and must have a parent. The parent list is
                // filtered to the new type, and the first matching ID is taken so the row never
                // holds a parent of the wrong kind. Other types get -1 and a locked parent column.
-               if (newType >= 4 && newType <= 7)
+               if (newType >= (int)ECardType.GARAGE && newType <= (int)ECardType.AND)
                {
                   _cardClientParentLB.AddTableLinkFilter(newType);
                   e.Row["ParentID"] = _cardClientParentLB.FirstID();
@@ -123,7 +123,7 @@ namespace EZConfig
                // Only type 1 keeps editable odometer settings. Every other type is reset to the
                // neutral values "0000/00", 0.0 and factor 1, the same values AddCardClient sends
                // for a new client.
-               if (newType == 1)
+               if (newType == (int)ECardType.EZODO)
                {
                   _cardClientEZOdo.ReadOnly = ClientsReadOnly;
                   _cardClientOdometer.ReadOnly = ClientsReadOnly;
