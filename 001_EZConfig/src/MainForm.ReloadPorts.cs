@@ -573,7 +573,7 @@ namespace EZConfig
 				var ProtocolID = Convert.ToInt32(e.ProposedValue);
 				// Switching a port to protocol 1 is refused while any pump or tank still points at
 				// the port.
-				if (ProtocolID == 1)
+				if (ProtocolID == (int)EZConfigLib.XProtocol.PROTOCOL_AC_DEVICE)
 				{
 					int ParentPortID = (int)e.Row["ID"];
 					foreach (DataRow dr in _pumpsTable.Rows)

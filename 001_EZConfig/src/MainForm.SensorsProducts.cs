@@ -348,7 +348,7 @@ namespace EZConfig
 			_sensorsPortLB.AddItem(-1,GetString(StrID.NotGauged_STR));
 			// Only ports with a ProtocolID above 1 are offered as gauge ports.
 			foreach (DataRow dr in _portsTable.Rows)
-				if ((int)dr["ProtocolID"]>1)
+				if ((int)dr["ProtocolID"]>(int)EZConfigLib.XProtocol.PROTOCOL_AC_DEVICE)
 					_sensorsPortLB.AddItem((int)dr["ID"],dr["Name"].ToString());
 			_sensorsPortLB.MappingName = "SensorPortID";
 			_sensorsPortLB.HeaderText = GetString(StrID.GaugePort_STR);
