@@ -476,7 +476,7 @@ namespace EZConfig
 			_portsTable.Columns["Number"].DefaultValue = number;
 			_portsTable.Columns["Name"].DefaultValue = "127.0.0.1";
 			_portsTable.Columns["DeviceType"].DefaultValue = (short)5;
-			_portsTable.Columns["ProtocolID"].DefaultValue = 21;
+			_portsTable.Columns["ProtocolID"].DefaultValue = (int)Constants.ProtocolID.MODEM;
 			_portsTable.Columns["SerialNo"].DefaultValue = "";
 		}
 
