@@ -476,7 +476,7 @@ namespace EZConfig {
       _attendantsTable.Columns["ShiftBStart"].DefaultValue = new DateTime(2012, 1, 1, 0, 0, 0);
       // Shift B starts and ends at 0, giving an empty shift by default.
       _attendantsTable.Columns["ShiftBEnd"].DefaultValue   = new DateTime(2012, 1, 1, 0, 0, 0);
-      _attendantsTable.Columns["Type"].DefaultValue        = 1;
+      _attendantsTable.Columns["Type"].DefaultValue        = (int)EZClient.DBAttendantType.ATTTYPE_ATTENDANT;
     }
     #endregion SetAttendantDefaults
     
@@ -629,7 +629,7 @@ namespace EZConfig {
 
       // Shifts are passed as 0 to 1439 for A and for B, with type 1.
       if (GoodResult( EZClient.AddAttendant( ref ID, ref Number, "*Att", "*AT", 
-                                       "", "", "", (short)0, (short)1439, (short)0, (short)1439, (short)1 ) ))
+                                       "", "", "", (short)0, (short)1439, (short)0, (short)1439, (short)EZClient.DBAttendantType.ATTTYPE_ATTENDANT ) ))
       { 
         dr["ID"]     = ID;
         dr["Number"] = Number;
