@@ -323,7 +323,7 @@ namespace EZConfig
 							// lookup falls back to the drop-down items.
 							if (tmpStr == "")
 							{
-								typeColValue = (short)1;
+								typeColValue = 1;
 							}
 							else
 							{
@@ -395,7 +395,7 @@ namespace EZConfig
 				{
 					foreach (ComboBoxItem aItem in myComboBox.Items)
 					{
-						if (aItem.Value == (long)ColValue)
+						if (aItem.Value == ColValue)
 						{
 							rString = aItem.Text;
 							return rString;

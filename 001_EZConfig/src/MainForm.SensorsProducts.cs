@@ -571,7 +571,7 @@ namespace EZConfig
 			int id=0;
 			int number=0;
 			// The flag must be cleared before returning, or every later edit would be ignored.
-			if (!GoodResult(EZClient.AddProduct(ref id,ref number,"*Product","",(short)1,"","",1,0,0,0,0,1)))
+			if (!GoodResult(EZClient.AddProduct(ref id,ref number,"*Product","",1,"","",1,0,0,0,0,1)))
 			{
 				_populatingTables=false;
 				return;

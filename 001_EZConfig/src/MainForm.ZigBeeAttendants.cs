@@ -629,7 +629,7 @@ namespace EZConfig {
 
       // Shifts are passed as 0 to 1439 for A and for B, with type 1.
       if (GoodResult( EZClient.AddAttendant( ref ID, ref Number, "*Att", "*AT", 
-                                       "", "", "", (short)0, (short)1439, (short)0, (short)1439, (short)EZClient.DBAttendantType.ATTTYPE_ATTENDANT ) ))
+                                       "", "", "", 0, 1439, 0, 1439, (short)EZClient.DBAttendantType.ATTTYPE_ATTENDANT ) ))
       { 
         dr["ID"]     = ID;
         dr["Number"] = Number;
