@@ -187,24 +187,21 @@ namespace EZConfig
 				else
 				{
 					// MVC mode
-					var k = GoodResult(EZClient.GetIniValue("Parameters", "ProductsReadOnly", ref szPriceLevels));
 					// In MVC mode products are read-only when the ini says so, when they are
 					// unlicensed, or when the user is not an admin.
-					if (k)
+					if (GoodResult(EZClient.GetIniValue("Parameters", "ProductsReadOnly", ref szPriceLevels)))
 					{
 						szPriceLevels = szPriceLevels.ToUpper();
 						ProductsReadOnly = (szPriceLevels == "YES" || szPriceLevels == "SIM" || szPriceLevels == "TRUE" || szPriceLevels == "1" || !_ProductsLicensed || !IsAdmin);
 					}
 
-					var g = GoodResult(EZClient.GetIniValue("Parameters", "TagsReadOnly", ref szPriceLevels));
-					if (g)
+					if (GoodResult(EZClient.GetIniValue("Parameters", "TagsReadOnly", ref szPriceLevels)))
 					{
 						szPriceLevels = szPriceLevels.ToUpper();
 						TagsReadOnly = (szPriceLevels == "YES" || szPriceLevels == "SIM" || szPriceLevels == "TRUE" || szPriceLevels == "1");
 					}
 
-					var h = GoodResult(EZClient.GetIniValue("Parameters", "PricesReadOnly", ref szPriceLevels));
-					if (h)
+					if (GoodResult(EZClient.GetIniValue("Parameters", "PricesReadOnly", ref szPriceLevels)))
 					{
 						szPriceLevels = szPriceLevels.ToUpper();
 						PricesReadOnly = (szPriceLevels == "YES" || szPriceLevels == "SIM" || szPriceLevels == "TRUE" || szPriceLevels == "1");
