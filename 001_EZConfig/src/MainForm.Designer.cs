@@ -68,7 +68,7 @@ public partial class MainForm : System.Windows.Forms.Form
     this.EZServerDNSTB = new System.Windows.Forms.MaskedTextBox();
     this.EZServerGatewayTB = new System.Windows.Forms.MaskedTextBox();
     this.EZServerIPAddress = new System.Windows.Forms.MaskedTextBox();
-    this.EZCLientConfigGB = new System.Windows.Forms.GroupBox();
+    this.EZClientConfigGB = new System.Windows.Forms.GroupBox();
     this.EZClientDeviceNameTB = new System.Windows.Forms.MaskedTextBox();
     this.EZClientConnectBN = new System.Windows.Forms.Button();
     this.EZClientSaveBN = new System.Windows.Forms.Button();
@@ -101,7 +101,7 @@ public partial class MainForm : System.Windows.Forms.Form
     this.MainTab.SuspendLayout();
     this.tabIPAddress.SuspendLayout();
     this.EZServerConfigGB.SuspendLayout();
-    this.EZCLientConfigGB.SuspendLayout();
+    this.EZClientConfigGB.SuspendLayout();
     this.tabLicense.SuspendLayout();
     this.LicenseKeyGB.SuspendLayout();
     this.tabConfiguration.SuspendLayout();
@@ -328,7 +328,7 @@ public partial class MainForm : System.Windows.Forms.Form
     // tabIPAddress
     // 
     this.tabIPAddress.Controls.Add(this.EZServerConfigGB);
-    this.tabIPAddress.Controls.Add(this.EZCLientConfigGB);
+    this.tabIPAddress.Controls.Add(this.EZClientConfigGB);
     this.tabIPAddress.Location = new System.Drawing.Point(4, 22);
     this.tabIPAddress.Name = "tabIPAddress";
     this.tabIPAddress.Size = new System.Drawing.Size(936, 487);
@@ -485,24 +485,24 @@ public partial class MainForm : System.Windows.Forms.Form
     this.EZServerIPAddress.Size = new System.Drawing.Size(106, 20);
     this.EZServerIPAddress.TabIndex = 10;
     // 
-    // EZCLientConfigGB
+    // EZClientConfigGB
     // 
-    this.EZCLientConfigGB.Controls.Add(this.EZClientDeviceNameTB);
-    this.EZCLientConfigGB.Controls.Add(this.EZClientConnectBN);
-    this.EZCLientConfigGB.Controls.Add(this.EZClientSaveBN);
-    this.EZCLientConfigGB.Controls.Add(this.EZClientReloadBN);
-    this.EZCLientConfigGB.Controls.Add(this.VisionDefBN);
-    this.EZCLientConfigGB.Controls.Add(this.EZForecourtPlusDefBN);
-    this.EZCLientConfigGB.Controls.Add(this.EZClientIPAddressTB);
-    this.EZCLientConfigGB.Controls.Add(this.IPFixedRB);
-    this.EZCLientConfigGB.Controls.Add(this.IPByNameRB);
-    this.EZCLientConfigGB.Controls.Add(this.IPLocalRB);
-    this.EZCLientConfigGB.Location = new System.Drawing.Point(12, 13);
-    this.EZCLientConfigGB.Name = "EZCLientConfigGB";
-    this.EZCLientConfigGB.Size = new System.Drawing.Size(906, 162);
-    this.EZCLientConfigGB.TabIndex = 5;
-    this.EZCLientConfigGB.TabStop = false;
-    this.EZCLientConfigGB.Text = "EZForecourt client TCP/IP configuration ";
+    this.EZClientConfigGB.Controls.Add(this.EZClientDeviceNameTB);
+    this.EZClientConfigGB.Controls.Add(this.EZClientConnectBN);
+    this.EZClientConfigGB.Controls.Add(this.EZClientSaveBN);
+    this.EZClientConfigGB.Controls.Add(this.EZClientReloadBN);
+    this.EZClientConfigGB.Controls.Add(this.VisionDefBN);
+    this.EZClientConfigGB.Controls.Add(this.EZForecourtPlusDefBN);
+    this.EZClientConfigGB.Controls.Add(this.EZClientIPAddressTB);
+    this.EZClientConfigGB.Controls.Add(this.IPFixedRB);
+    this.EZClientConfigGB.Controls.Add(this.IPByNameRB);
+    this.EZClientConfigGB.Controls.Add(this.IPLocalRB);
+    this.EZClientConfigGB.Location = new System.Drawing.Point(12, 13);
+    this.EZClientConfigGB.Name = "EZClientConfigGB";
+    this.EZClientConfigGB.Size = new System.Drawing.Size(906, 162);
+    this.EZClientConfigGB.TabIndex = 5;
+    this.EZClientConfigGB.TabStop = false;
+    this.EZClientConfigGB.Text = "EZForecourt client TCP/IP configuration ";
     // 
     // EZClientDeviceNameTB
     // 
@@ -815,8 +815,8 @@ public partial class MainForm : System.Windows.Forms.Form
     this.tabIPAddress.ResumeLayout(false);
     this.EZServerConfigGB.ResumeLayout(false);
     this.EZServerConfigGB.PerformLayout();
-    this.EZCLientConfigGB.ResumeLayout(false);
-    this.EZCLientConfigGB.PerformLayout();
+    this.EZClientConfigGB.ResumeLayout(false);
+    this.EZClientConfigGB.PerformLayout();
     this.tabLicense.ResumeLayout(false);
     this.LicenseKeyGB.ResumeLayout(false);
     this.LicenseKeyGB.PerformLayout();

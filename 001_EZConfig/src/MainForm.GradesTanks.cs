@@ -117,7 +117,7 @@ namespace EZConfig
         /// </summary>
         private void SetupIPAddressTab()
         {
-            EZCLientConfigGB.Text = GetString(StrID.EZFClient_TCPIP_STR);
+            EZClientConfigGB.Text = GetString(StrID.EZFClient_TCPIP_STR);
             EZServerConfigGB.Text = GetString(StrID.EZFServer_TCPIP_STR);
 
             this.IPLocalRB.Text = GetString(StrID.LocalIPAddress_STR);

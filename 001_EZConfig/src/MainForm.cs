@@ -252,7 +252,7 @@ namespace EZConfig {
         private MaskedTextBox EZClientIPAddressTB;
         private RadioButton IPFixedRB;
         private RadioButton IPByNameRB;
-        private GroupBox EZCLientConfigGB;
+        private GroupBox EZClientConfigGB;
         private Button VisionDefBN;
         private Button EZForecourtPlusDefBN;
         private Button EZClientConnectBN;
