@@ -45,10 +45,7 @@ namespace EZConfig {
         private EZClient EZClient;
         private IContainer components;
         private DataGrid Grid;
-        /// <summary>
-        /// 0x17 = 23 pixels.
-        /// </summary>
-        private int _preferredRowHeight = 0x17;
+        private int _preferredRowHeight = 23;
         private ImageList ToolImages;
         private ToolBar ToolBar;
         private ToolBarButton GradesButton;
@@ -181,9 +178,9 @@ namespace EZConfig {
         private bool TagsReadOnly;
         private bool HasMVC;
         /// <summary>
-        /// The table has 0x400 = 1024 entries, one per pump type value used as an index.
+        /// The table has 1024 entries, one per pump type value used as an index.
         /// </summary>
-        private short[] _pumpType2ProtocolType = new short[0x400];
+        private short[] _pumpType2ProtocolType = new short[1024];
         private string ServerName = "127.0.0.1";
         /// <summary>
         /// Paths that start with a backslash are rooted on the current drive, so they change when
