@@ -272,7 +272,6 @@ namespace EZConfig
 			
 			short typeColValue = -1;
 			int ColValue = -1;
-			string rString;
 
 			try
 			{
@@ -294,20 +293,17 @@ namespace EZConfig
 									int iColVal = System.Convert.ToInt32(sValue);
 									if (iColVal >= 0 && iColVal < _iniItems[indexval].OptionsCount)
 									{
-										rString = _iniItems[indexval].OptionString[iColVal];
-										return rString;
+										return _iniItems[indexval].OptionString[iColVal];
 									}
 									break;
 								case "L":
 								case "D":
 								case "S":
-									rString = sValue;
-									return rString;
+									return sValue;
 							}
 							// An option index out of range or an unknown key type paints a blank
 							// cell, not emptyListStr.
-							rString = "";
-							return rString;
+							return "";
 						}
 					}
 				}
@@ -339,8 +335,7 @@ namespace EZConfig
 					{
 						if ((int)aRow["ID"] == ColValue)
 						{
-							rString = aRow["Name"].ToString() + " - " + aRow["Tag"].ToString();
-							return rString;
+							return aRow["Name"].ToString() + " - " + aRow["Tag"].ToString();
 						};
 					}
 				}
@@ -352,8 +347,7 @@ namespace EZConfig
 						{
 							if ((int)aRow["ID"] == ColValue)
 							{
-								rString = aRow["Name"].ToString() + " - " + aRow["Tag"].ToString();
-								return rString;
+								return aRow["Name"].ToString() + " - " + aRow["Tag"].ToString();
 							}
 						}
 					}
@@ -366,8 +360,7 @@ namespace EZConfig
 						{
 							if ((int)aRow["ID"] == ColValue)
 							{
-								rString = aRow["Name"].ToString() + " - " + aRow["Tag"].ToString();
-								return rString;
+								return aRow["Name"].ToString() + " - " + aRow["Tag"].ToString();
 							}
 						}
 					}
@@ -386,8 +379,7 @@ namespace EZConfig
 							{
 								shortNm = aRow["Name"].ToString();
 							}
-							rString = shortNm + " - " + aRow["Tag"].ToString();
-							return rString;
+							return shortNm + " - " + aRow["Tag"].ToString();
 						}
 					}
 				}
@@ -397,18 +389,15 @@ namespace EZConfig
 					{
 						if (aItem.Value == ColValue)
 						{
-							rString = aItem.Text;
-							return rString;
+							return aItem.Text;
 						}
 					}
 				}
-				rString = emptyListStr;
-				return rString;
+				return emptyListStr;
 			}
 			catch (System.Exception)
 			{
-				rString = emptyListStr;
-				return rString;
+				return emptyListStr;
 			}
 		}
 
@@ -420,8 +409,7 @@ namespace EZConfig
 			{
 				return -1;
 			}
-			ComboBoxItem LoadItem = (ComboBoxItem)myComboBox.Items[0];
-			return LoadItem.Value;
+			return ((ComboBoxItem)myComboBox.Items[0]).Value;
 			
 		}
 
