@@ -47,7 +47,7 @@ namespace EZConfig
 				int sPortID = Convert.ToInt32(e.ProposedValue);
 				// A port below 1 is the not-gauged entry (-1 in the port list), so every sensor
 				// column is locked.
-				if (sPortID<1)
+				if (sPortID<(int)ESensorType.LOCAL_TILT)
 				{
 					e.Row["SensorType"]=(int)Constants.SensorType.OEM;
 					e.Row["SensorSerialNo"]=0;
@@ -58,7 +58,7 @@ namespace EZConfig
 					_sensorsSensorTypeLB.ReadOnly=true;
 					_sensorsSerialNoCol.ReadOnly=true;
 				}
-				else if (sPortID<=4)
+				else if (sPortID<=(int)ESensorType.LOCAL_MANISON)
 				{
 					// Ports 1 to 4 take the first slot with no ZigBee device or pump; if all four are taken
 					// the loop leaves Slot at 5.
