@@ -771,7 +771,7 @@ namespace EZConfig
                {
                   // Convert.ToInt32 throws on text that is not a whole number.
                   int checkValue = Convert.ToInt32(e.ProposedValue);
-                  if (Convert.ToDouble(checkValue) < _iniItems[iniItem].Minimum || Convert.ToDouble(checkValue) > _iniItems[iniItem].Maximum)
+                  if (checkValue < _iniItems[iniItem].Minimum || checkValue > _iniItems[iniItem].Maximum)
                   {
                      strError = _iniItems[iniItem].ErrMsg;
                   }
