@@ -231,7 +231,6 @@ namespace EZConfig
 
          SetButtonsEnabled();
 
-         short cardType = (short)dr["CardType"];
          Int32 parentID = (Int32)dr["ParentID"];
 
          // This is set before the call, so a failed write still counts as a save attempt.

@@ -111,7 +111,6 @@ namespace EZConfig {
         short DeviceType = Convert.ToInt16(e.ProposedValue);
 
         int   ZBNumber  = Convert.ToInt32(e.Row["Number"]);
-        int   ZBID      =       int.Parse(e.Row["ID"].ToString());
 
         // a safeguard against resetting it to None, if it is already in use
         int Slot = DeviceType2Slot(DeviceType);
