@@ -107,7 +107,7 @@ namespace EZConfig
                // Types 4 to 7 are the linked types and must have a parent. The parent list is
                // filtered to the new type, and the first matching ID is taken so the row never
                // holds a parent of the wrong kind. Other types get -1 and a locked parent column.
-               if (newType >= 4 && newType <= 7)
+               if (newType >= (int)ECardType.GARAGE && newType <= (int)ECardType.AND)
                {
                   _cardClientParentLB.AddTableLinkFilter(newType);
                   e.Row["ParentID"] = _cardClientParentLB.FirstID();
@@ -123,7 +123,7 @@ namespace EZConfig
                // Only type 1 keeps editable odometer settings. Every other type is reset to the
                // neutral values "0000/00", 0.0 and factor 1, the same values AddCardClient sends
                // for a new client.
-               if (newType == 1)
+               if (newType == (int)ECardType.EZODO)
                {
                   _cardClientEZOdo.ReadOnly = ClientsReadOnly;
                   _cardClientOdometer.ReadOnly = ClientsReadOnly;
@@ -231,7 +231,6 @@ namespace EZConfig
 
          SetButtonsEnabled();
 
-         short cardType = (short)dr["CardType"];
          Int32 parentID = (Int32)dr["ParentID"];
 
          // This is set before the call, so a failed write still counts as a save attempt.
@@ -484,9 +483,9 @@ namespace EZConfig
          cbc = new DataGridComboBoxColumn();
          int count = 0;
          // over allocate list
-         string[] listStrings = new string[SINK_ZB_STATUS_EVENT];
-         int[] listStringsNumber = new int[SINK_ZB_STATUS_EVENT];
-         for (int n = 0; n < SINK_ZB_STATUS_EVENT; n++)
+         string[] listStrings = new string[128];
+         int[] listStringsNumber = new int[128];
+         for (int n = 0; n < 128; n++)
          {
             // Section names are zero-padded to two digits, for example "GradeType07".
             string section = "GradeType" + n.ToString("00");
@@ -667,9 +666,9 @@ namespace EZConfig
 
          int count = 0;
          // over allocate list
-         string[] listStrings = new string[SINK_ZB_STATUS_EVENT];
-         int[] listStringsNumber = new int[SINK_ZB_STATUS_EVENT];
-         for (int n = 2; n < SINK_ZB_STATUS_EVENT; n++)
+         string[] listStrings = new string[128];
+         int[] listStringsNumber = new int[128];
+         for (int n = 2; n < 128; n++)
          {
             // Section names are zero-padded to three digits, for example "Protocol012".
             string section = "Protocol" + n.ToString("000");
@@ -771,7 +770,7 @@ namespace EZConfig
                {
                   // Convert.ToInt32 throws on text that is not a whole number.
                   int checkValue = Convert.ToInt32(e.ProposedValue);
-                  if (Convert.ToDouble(checkValue) < _iniItems[iniItem].Minimum || Convert.ToDouble(checkValue) > _iniItems[iniItem].Maximum)
+                  if (checkValue < _iniItems[iniItem].Minimum || checkValue > _iniItems[iniItem].Maximum)
                   {
                      strError = _iniItems[iniItem].ErrMsg;
                   }

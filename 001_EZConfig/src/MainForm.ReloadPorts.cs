@@ -187,24 +187,21 @@ namespace EZConfig
 				else
 				{
 					// MVC mode
-					var k = GoodResult(EZClient.GetIniValue("Parameters", "ProductsReadOnly", ref szPriceLevels));
 					// In MVC mode products are read-only when the ini says so, when they are
 					// unlicensed, or when the user is not an admin.
-					if (k)
+					if (GoodResult(EZClient.GetIniValue("Parameters", "ProductsReadOnly", ref szPriceLevels)))
 					{
 						szPriceLevels = szPriceLevels.ToUpper();
 						ProductsReadOnly = (szPriceLevels == "YES" || szPriceLevels == "SIM" || szPriceLevels == "TRUE" || szPriceLevels == "1" || !_ProductsLicensed || !IsAdmin);
 					}
 
-					var g = GoodResult(EZClient.GetIniValue("Parameters", "TagsReadOnly", ref szPriceLevels));
-					if (g)
+					if (GoodResult(EZClient.GetIniValue("Parameters", "TagsReadOnly", ref szPriceLevels)))
 					{
 						szPriceLevels = szPriceLevels.ToUpper();
 						TagsReadOnly = (szPriceLevels == "YES" || szPriceLevels == "SIM" || szPriceLevels == "TRUE" || szPriceLevels == "1");
 					}
 
-					var h = GoodResult(EZClient.GetIniValue("Parameters", "PricesReadOnly", ref szPriceLevels));
-					if (h)
+					if (GoodResult(EZClient.GetIniValue("Parameters", "PricesReadOnly", ref szPriceLevels)))
 					{
 						szPriceLevels = szPriceLevels.ToUpper();
 						PricesReadOnly = (szPriceLevels == "YES" || szPriceLevels == "SIM" || szPriceLevels == "TRUE" || szPriceLevels == "1");
@@ -476,7 +473,7 @@ namespace EZConfig
 			_portsTable.Columns["Number"].DefaultValue = number;
 			_portsTable.Columns["Name"].DefaultValue = "127.0.0.1";
 			_portsTable.Columns["DeviceType"].DefaultValue = (short)5;
-			_portsTable.Columns["ProtocolID"].DefaultValue = 21;
+			_portsTable.Columns["ProtocolID"].DefaultValue = (int)Constants.ProtocolID.MODEM;
 			_portsTable.Columns["SerialNo"].DefaultValue = "";
 		}
 
@@ -573,7 +570,7 @@ namespace EZConfig
 				var ProtocolID = Convert.ToInt32(e.ProposedValue);
 				// Switching a port to protocol 1 is refused while any pump or tank still points at
 				// the port.
-				if (ProtocolID == 1)
+				if (ProtocolID == (int)EZConfigLib.XProtocol.PROTOCOL_AC_DEVICE)
 				{
 					int ParentPortID = (int)e.Row["ID"];
 					foreach (DataRow dr in _pumpsTable.Rows)
@@ -738,7 +735,7 @@ namespace EZConfig
 			_ZigBeeTable.Columns["ID"].DefaultValue = ID;
 			_ZigBeeTable.Columns["Number"].DefaultValue = Number;
 			_ZigBeeTable.Columns["Name"].DefaultValue = "EZR " + Number.ToString() ;//EZR#.
-			_ZigBeeTable.Columns["DeviceType"].DefaultValue = (short)5;
+			_ZigBeeTable.Columns["DeviceType"].DefaultValue = (short)EZBDeviceType.EZREMOTE_WIRELESS_ZBDEVICE;
 			_ZigBeeTable.Columns["SerialNumber"].DefaultValue = "0000/00";
 			_ZigBeeTable.Columns["PortID"].DefaultValue = 1;
 		}
@@ -778,12 +775,12 @@ namespace EZConfig
 		/// </summary>
 		private int DeviceType2Slot(Int16 DeviceType)
 		{
-			if (DeviceType >= 6 && DeviceType <= 9)
-				return DeviceType - 5;
-			else if (DeviceType >= 11 && DeviceType <= 14)
-				return DeviceType - 10;
-			else if (DeviceType >= 16 && DeviceType <= 19)
-				return DeviceType - 15;
+			if (DeviceType >= (int)EZBDeviceType.EZREMOTE_SLOT1_ZBDEVICE && DeviceType <= (int)EZBDeviceType.EZREMOTE_SLOT4_ZBDEVICE)
+				return DeviceType - (int)EZBDeviceType.EZREMOTE_WIRELESS_ZBDEVICE;
+			else if (DeviceType >= (int)EZBDeviceType.EZPS_SLOT1_ZBDEVICE && DeviceType <= (int)EZBDeviceType.EZPS_SLOT4_ZBDEVICE)
+				return DeviceType - (int)EZBDeviceType.EZPS_WIRELESS_ZBDEVICE;
+			else if (DeviceType >= (int)EZBDeviceType.EZIBR_SLOT1_ZBDEVICE && DeviceType <= (int)EZBDeviceType.EZIBR_SLOT4_ZBDEVICE)
+				return DeviceType - (int)EZBDeviceType.EZIBR_WIRELESS_ZBDEVICE;
 			else
 				return 0;
 		}

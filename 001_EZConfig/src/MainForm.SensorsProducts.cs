@@ -47,7 +47,7 @@ namespace EZConfig
 				int sPortID = Convert.ToInt32(e.ProposedValue);
 				// A port below 1 is the not-gauged entry (-1 in the port list), so every sensor
 				// column is locked.
-				if (sPortID<1)
+				if (sPortID<(int)ESensorType.LOCAL_TILT)
 				{
 					e.Row["SensorType"]=(int)Constants.SensorType.OEM;
 					e.Row["SensorSerialNo"]=0;
@@ -58,20 +58,20 @@ namespace EZConfig
 					_sensorsSensorTypeLB.ReadOnly=true;
 					_sensorsSerialNoCol.ReadOnly=true;
 				}
-				else if (sPortID<=4)
+				else if (sPortID<=(int)ESensorType.LOCAL_MANISON)
 				{
-					// Ports 1 to 4 take the first slot with zero bC and iC; if all four are taken
+					// Ports 1 to 4 take the first slot with no ZigBee device or pump; if all four are taken
 					// the loop leaves Slot at 5.
 					e.Row["SensorType"]=(int)Constants.SensorType.XPTec;
 					e.Row["SensorSerialNo"]=0;
-					int bC=0;
-					int iC=0;
-					int oC=0;
+					int ZigBeeCount=0;
+					int PumpCount=0;
+					int ProbeSensorCount=0;
 					int Slot=1;
 					for (Slot=1;Slot<=4;Slot++)
 					{
-						SlotCount(sPortID,Slot,ref bC,ref iC,ref oC);
-						if (bC==0 && iC==0) break;
+						SlotCount(sPortID,Slot,ref ZigBeeCount,ref PumpCount,ref ProbeSensorCount);
+						if (ZigBeeCount==0 && PumpCount==0) break;
 					}
 					e.Row["SlotZBID"]=Slot;
 					_sensorsAddressCol.ReadOnly=true;
@@ -188,14 +188,14 @@ namespace EZConfig
 			}
 			else if (e.Column.ColumnName=="SlotZBID")
 			{
-				// A slot counts as in use on this port when either bC or iC is above zero.
-				int bC=0;
-				int iC=0;
-				int oC=0;
+				// A slot counts as in use on this port when a ZigBee device or a pump uses it.
+				int ZigBeeCount=0;
+				int PumpCount=0;
+				int ProbeSensorCount=0;
 				int Slot=Convert.ToInt32(e.ProposedValue);
 				int PortID=(int)e.Row["SensorPortID"];
-				SlotCount(PortID,Slot,ref bC,ref iC,ref oC);
-				if (iC>0 || bC>0)
+				SlotCount(PortID,Slot,ref ZigBeeCount,ref PumpCount,ref ProbeSensorCount);
+				if (PumpCount>0 || ZigBeeCount>0)
 				{
 					error=GetString(StrID.SlotInUse_ERR);
 				}
@@ -348,7 +348,7 @@ namespace EZConfig
 			_sensorsPortLB.AddItem(-1,GetString(StrID.NotGauged_STR));
 			// Only ports with a ProtocolID above 1 are offered as gauge ports.
 			foreach (DataRow dr in _portsTable.Rows)
-				if ((int)dr["ProtocolID"]>1)
+				if ((int)dr["ProtocolID"]>(int)EZConfigLib.XProtocol.PROTOCOL_AC_DEVICE)
 					_sensorsPortLB.AddItem((int)dr["ID"],dr["Name"].ToString());
 			_sensorsPortLB.MappingName = "SensorPortID";
 			_sensorsPortLB.HeaderText = GetString(StrID.GaugePort_STR);
@@ -382,7 +382,7 @@ namespace EZConfig
 				_sensorsSlotLB.AddItem(i,GetString(StrID.Slot_STR)+i.ToString(" 0"));
 			// Devices with DeviceType 15 to 19 are added by their ID next to slots 1 to 4.
 			foreach(DataRow dr in _ZigBeeTable.Rows)
-				if ((short)dr["DeviceType"]>=15 && (short)dr["DeviceType"]<=19)
+				if ((short)dr["DeviceType"]>=(int)EZBDeviceType.EZIBR_WIRELESS_ZBDEVICE && (short)dr["DeviceType"]<=(int)EZBDeviceType.EZIBR_SLOT4_ZBDEVICE)
 					_sensorsSlotLB.AddItem((int)dr["ID"],(string)dr["Name"]);
 			
 			_sensorsSlotLB.MappingName = "SlotZBID";
@@ -571,7 +571,7 @@ namespace EZConfig
 			int id=0;
 			int number=0;
 			// The flag must be cleared before returning, or every later edit would be ignored.
-			if (!GoodResult(EZClient.AddProduct(ref id,ref number,"*Product","",(short)1,"","",1,0,0,0,0,1)))
+			if (!GoodResult(EZClient.AddProduct(ref id,ref number,"*Product","",1,"","",1,0,0,0,0,1)))
 			{
 				_populatingTables=false;
 				return;

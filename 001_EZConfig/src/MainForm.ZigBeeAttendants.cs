@@ -111,17 +111,16 @@ namespace EZConfig {
         short DeviceType = Convert.ToInt16(e.ProposedValue);
 
         int   ZBNumber  = Convert.ToInt32(e.Row["Number"]);
-        int   ZBID      =       int.Parse(e.Row["ID"].ToString());
 
         // a safeguard against resetting it to None, if it is already in use
         int Slot = DeviceType2Slot(DeviceType);
-        int Slot0ID = 0, Slot1ID = 0, Slot2ID = 0;
+        int ZigBeeCount = 0, PumpCount = 0, ProbeSensorCount = 0;
         int PortID = Convert.ToInt32(e.Row["PortID"]);
 
-        SlotCount( PortID, Slot, ref Slot0ID, ref Slot1ID, ref Slot2ID );
-        // Only slot 1 and slot 2 references block the change; on block the handler returns before
+        SlotCount( PortID, Slot, ref ZigBeeCount, ref PumpCount, ref ProbeSensorCount );
+        // Only pump, probe and sensor uses block the change; on block the handler returns before
         // ProcessError, so any earlier message is not shown.
-        if (Slot1ID > 0 || Slot2ID > 0 )
+        if (PumpCount > 0 || ProbeSensorCount > 0 )
         {
           ProcessError( GetString(StrID.SlotInUse_ERR) );
           return;
@@ -476,7 +475,7 @@ namespace EZConfig {
       _attendantsTable.Columns["ShiftBStart"].DefaultValue = new DateTime(2012, 1, 1, 0, 0, 0);
       // Shift B starts and ends at 0, giving an empty shift by default.
       _attendantsTable.Columns["ShiftBEnd"].DefaultValue   = new DateTime(2012, 1, 1, 0, 0, 0);
-      _attendantsTable.Columns["Type"].DefaultValue        = 1;
+      _attendantsTable.Columns["Type"].DefaultValue        = (int)EZClient.DBAttendantType.ATTTYPE_ATTENDANT;
     }
     #endregion SetAttendantDefaults
     
@@ -629,7 +628,7 @@ namespace EZConfig {
 
       // Shifts are passed as 0 to 1439 for A and for B, with type 1.
       if (GoodResult( EZClient.AddAttendant( ref ID, ref Number, "*Att", "*AT", 
-                                       "", "", "", (short)0, (short)1439, (short)0, (short)1439, (short)1 ) ))
+                                       "", "", "", 0, 1439, 0, 1439, (short)EZClient.DBAttendantType.ATTTYPE_ATTENDANT ) ))
       { 
         dr["ID"]     = ID;
         dr["Number"] = Number;
